@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class GameAssetList : MonoBehaviour
+{
+	public static GameAssetList Instance
+	{
+		get;
+		private set;
+	}
+
+	public Sprite[] Sprites;
+	public AudioClip[] Audio;
+
+	private void Awake()
+	{
+		if (Instance != null && Instance != this)
+			Destroy(gameObject);
+
+		Instance = this;
+		// Survives scene loads so the sprite and audio arrays stay reachable through Instance.
+		DontDestroyOnLoad(gameObject);
+	}
+}
