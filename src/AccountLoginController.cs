@@ -313,9 +313,9 @@ public class AccountLoginController : StateController
 
     IEnumerator LoginWithSocialCoroutine(Action<bool> resultAction)
     {
-        // Waits with no timeout until the social SDK leaves Idle. The state does not change
+        // Waits with no timeout until the social SDK leaves Pending. The state does not change
         // meanwhile.
-        while (SocialManager.Instance.LoginState == SocialController.eLoginState.Idle)
+        while (SocialManager.Instance.LoginState == SocialController.eLoginState.Pending)
         {
             yield return null;
         }
@@ -402,7 +402,7 @@ public class AccountLoginController : StateController
 
     IEnumerator SocialLinkCoroutine()
     {
-        while (SocialManager.Instance.LoginState == SocialController.eLoginState.Idle)
+        while (SocialManager.Instance.LoginState == SocialController.eLoginState.Pending)
         {
             yield return null;
         }

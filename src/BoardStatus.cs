@@ -161,7 +161,7 @@ public class BoardStatus : MonoBehaviour
 	{
 		TowerPairController.PairType pairType = TowerPairController.Instance.GetPairType(monsterType);
 
-		if (pairType == TowerPairController.PairType.None)
+		if (pairType == TowerPairController.PairType.No_Level)
 		{
 			if (GetMaxTowerCount() == 0)
 			{

@@ -386,7 +386,7 @@ public class GameBoardHelpers
 	}
 	
 	/// <summary>
-	/// Only two pieces of the same kind, Fire with Fire or Tree with Tree, combine here; the new
+	/// Only two pieces of the same kind, Rock with Rock or Tree with Tree, combine here; the new
 	/// piece takes endCell.
 	/// </summary>
 	private static PuzzleGameBoard.InteractionType ShiftAndCombineElements(GridCell startCell, GridCell endCell)
@@ -394,7 +394,7 @@ public class GameBoardHelpers
 		BoardPiece firstPiece = startCell.Piece;
 		BoardPiece secondPiece = endCell.Piece;
 
-		if ((firstPiece.Type == BoardPiece.BaseType.Fire && endCell.Piece.Type == BoardPiece.BaseType.Fire) 
+		if ((firstPiece.Type == BoardPiece.BaseType.Rock && endCell.Piece.Type == BoardPiece.BaseType.Rock) 
 			|| (firstPiece.Type == BoardPiece.BaseType.Tree && endCell.Piece.Type == BoardPiece.BaseType.Tree))
 		{
 			GameObject topPiece = PieceCombineController.Instance.GetCombinedPiece(firstPiece, secondPiece);

@@ -65,7 +65,7 @@ public class GameOverServerData : MonoBehaviour {
 
       // Non-campaign games and runs without an account manager never reach the server; they get
       // placeholder results and report success at once.
-      if (AccountManager.Instance == null || GameController.Instance.GameType != GameController.eGameType.Campaign) {
+      if (AccountManager.Instance == null || GameController.Instance.GameType != GameController.GamePlayType.Normal) {
          // just trigger the complete flag for offline games and debug builds
          AccountManager.GameFinishedComplete = true;
          CreateDebugServerData();

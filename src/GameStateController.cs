@@ -287,7 +287,7 @@ public class GameStateController : StateController
 
 		PuzzleGameBoard.Instance.CheckForMovesAvailable();
 		PuzzleGameBoard.Instance.BoardStatsCheck ( );
-		if ( GameController.Instance.GameType == MenuController.MenuState.MapMenu ) {
+		if ( GameController.Instance.GameType == GameController.GamePlayType.Normal ) {
 			PowerLootController.Instance.UpdateStoneAvailable();
 		}
 	}
@@ -750,7 +750,7 @@ public class GameStateController : StateController
 
 	bool CanWeShowAd()
 	{
-		if ( AccountData.Instance.IsFirstTimeGame || GameController.Instance.GameType != MenuController.MenuState.MapMenu ) { // Don't bother with first timer or debug swipe menu
+		if ( AccountData.Instance.IsFirstTimeGame || GameController.Instance.GameType != GameController.GamePlayType.Normal ) { // Don't bother with first timer or debug swipe menu
 			return false;
 		}
 
@@ -842,7 +842,7 @@ public class GameStateController : StateController
 
 	void EndSequenceCompleted()
 	{
-		if ( GameController.Instance.GameType != MenuController.MenuState.MapMenu ) {
+		if ( GameController.Instance.GameType != GameController.GamePlayType.Normal ) {
 			GameController.Instance.MenuNameToOpen = MenuController.MenuNames.MainMenu.ToString();
 		}
 		else {

@@ -290,7 +290,7 @@ public class LootData : IGameData {
 	/// Search though the loot unlocked
 	public bool HasLootItem(string code) {
 		/// Make sure we are only trying to unlock loot items from the main menu
-		if ( GameController.Instance.GameType != GameController.GameModeType.MainMenu ) {
+		if ( GameController.Instance.GameType != GameController.GamePlayType.Normal ) {
 			return false;
 		}
 

@@ -776,13 +776,13 @@ public class MainHeroSelectionController : MonoBehaviour
     private bool waitingPurchase;
 
     /// <summary>
-    /// Polls every 0.1 s until the account purchase result leaves Waiting, logging the approximate
+    /// Polls every 0.1 s until the account purchase result leaves Pending, logging the approximate
     /// wait time.
     /// </summary>
     private IEnumerator PurchaseCoroutine()
     {
         float waitAmount = 0;
-        while (AccountManager.PurchaseResult == AccountManager.ePurchaseResult.Waiting)
+        while (AccountManager.PurchaseResult == AccountManager.ePurchaseResult.Pending)
         {
             waitAmount += 0.1f;
 
@@ -806,9 +806,9 @@ public class MainHeroSelectionController : MonoBehaviour
 
         foreach (HeroSelectionEffectPrefab item in this.EffectsPrefabs)
         {
-            if (item.HeroName.Equals(heroName))
+            if (item.name.Equals(heroName))
             {
-                this.CurrentEffect = GameObject.Instantiate(item.EffectPrefab) as GameObject;
+                this.CurrentEffect = GameObject.Instantiate(item.prefab) as GameObject;
                 this.CurrentEffect.transform.SetParent(panel.transform);
 
                 this.CurrentEffect.transform.localScale = Vector3.one;

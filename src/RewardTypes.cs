@@ -43,7 +43,7 @@ public class LootReward
 
 
     public LootReward() { }
-    public LootReward(DataModel.LootDataModel loot, int previous, int count, bool unlocked)
+    public LootReward(DataModel.LootDataModel loot, int previous, int count, bool unlocked = false)
     {
         Loot = loot;
         // The constructor argument is named "previous", but it is stored in NewTotal.

@@ -46,7 +46,7 @@ public class ScrollPieceScript : MonoBehaviour
         iTween.ScaleTo(gameObject, iTween.Hash("scale", scale, "islocal", true, "time", 0.8f, "easeType", "easeOutBack"));
         
         // Waits for as long as the spell title is entering, however long the tweens take.
-        while(BoardSpellController.Instance.TitleState == BoardSpellController.eSpellTitleState.Entering)
+        while(BoardSpellController.Instance.TitleState == BoardSpellController.eSpellTitleState.Intro)
             yield return null;
 
         iTween.Stop(gameObject);

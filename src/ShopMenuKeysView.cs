@@ -128,14 +128,14 @@ public class ShopMenuKeysView : ShopMenuViewBase
     }
 
     /// <summary>
-    /// Polls every 0.1 s until the purchase result leaves None; waitAmount counts the elapsed
+    /// Polls every 0.1 s until the purchase result leaves Pending; waitAmount counts the elapsed
     /// seconds but nothing reads it.
     /// </summary>
     System.Collections.IEnumerator PurchaseCoroutine()
     {
         float waitAmount = 0;
 
-        while(AccountManager.PurchaseResult == AccountManager.PurchaseReturnType.None)
+        while(AccountManager.PurchaseResult == AccountManager.ePurchaseResult.Pending)
         {
             waitAmount += 0.1f;
             yield return new WaitForSeconds(.1f);

@@ -194,7 +194,7 @@ public class SpellDetailsMenuManager : MenuScreen
 	{
 		float waitAmount = 0f;
 		// Checks every 0.1 s; waitAmount adds up those steps, so 12 checks log 1.2.
-		while (AccountManager.PurchaseResult == AccountManager.ePurchaseResult.Waiting)
+		while (AccountManager.PurchaseResult == AccountManager.ePurchaseResult.Pending)
 		{
 			waitAmount += 0.1f;
 			yield return new WaitForSeconds(0.1f);

@@ -64,7 +64,7 @@ public class StateController : MonoBehaviour
     /// Names are not checked for duplicates; NextState always takes the first state registered with
     /// a name.
     /// </summary>
-    protected void AddState(string name, Action startAction, Action updateAction, Action endAction = null)
+    protected void AddState(string name, Action startAction = null, Action updateAction = null, Action endAction = null)
     {
         State newState = new State(name, startAction, updateAction, endAction);
         StateList.Add(newState);

@@ -4,6 +4,18 @@
 public class TextHelpers
 {
     /// <summary>
+    /// Indices into LanguageTextController.Languages, in the order of the TitleNews bodies.
+    /// </summary>
+    public static class GameLanguage
+    {
+        public const int English = 0;
+        public const int French = 1;
+        public const int Italian = 2;
+        public const int German = 3;
+        public const int Spanish = 4;
+    }
+
+    /// <summary>
     /// Use data binding to convert an int to a comma separated string
     /// </summary>
     public static string CommaSeparatedNumber(int number)

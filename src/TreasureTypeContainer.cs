@@ -55,12 +55,12 @@ public class TreasureTypeContainer : PieceTypeContainer
 	}
 
 	/// <summary>
-	/// Only GoldCoin is supplied, and it comes from the same chest prefab as goblin chests.
+	/// Only Chest is supplied, and it comes from the same chest prefab as goblin chests.
 	/// </summary>
 	public GameObject GetTreasure( TreasurePieceScript.BaseType treasureType )
 	{
 		GameObject gameObject = null;
-		if( treasureType == TreasurePieceScript.BaseType.GoldCoin )
+		if( treasureType == TreasurePieceScript.BaseType.Chest )
 		{
 			gameObject = CreateNewPiece();
 		}
