@@ -12,7 +12,7 @@ public class CloudScriptTestController : MonoBehaviour {
     public InputField currencyInputField;
     public InputField purchaseInputField;
 
-    public PlayFabManager playFabManager;
+    public PlayFabAccountManager playFabManager;
     public PurchaseManager purchaseManager;
 
     private const string kVirtualCurrencyId = "gm";

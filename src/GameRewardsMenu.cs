@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using GameDataEditor;
 using System.Collections;
 using System.Collections.Generic;
 

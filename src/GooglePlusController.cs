@@ -102,6 +102,8 @@ public class GooglePlusController : SocialController
         if (IsLoggedIn == eLoginState.LoggedIn)
         {
             DebugLogger.Log("GooglePlus : logged in");
+            // The ID token that Initialise asked the sign-in for.
+            GooglePlusToken = PlayGamesPlatform.Instance.GetIdToken();
         }
     }
 

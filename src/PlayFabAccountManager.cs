@@ -23,6 +23,8 @@ public class PlayFabAccountManager : MonoBehaviour
     public event UpdatedUserCurrency updatedUserCurrency;
     public event PurchaseItemResponse purchaseItemResponse;
     public event UpdateUsernamePasswordDelegate updateUsernamePasswordEvent;
+    public event Action<List<CatalogItem>> updatedLatestCatalog;
+    public event Action<object, string, string> runCloudScriptResponse;
     public delegate void RunCloudScriptResponseDelegate(Dictionary<string, string> receivedData, bool result);
     public delegate void PurchaseItemResponseDelegate(List<string> itemIds, bool result);
     #endregion unique playfab event delegates
@@ -279,6 +281,12 @@ public class PlayFabAccountManager : MonoBehaviour
         LoginSuccessCallback, LoginErrorCallback, null);
     }
 
+    //device login with this device's id, then the catalog
+    public void Login()
+    {
+        LoginWithDevice(SystemInfo.deviceUniqueIdentifier, (result) => { if (result) GetLatestCatalog(); });
+    }
+
     //for the temporary login
     public void LoginWithEmail(string email, string password, Action<bool> resultAction = null)
     {
@@ -493,6 +501,16 @@ public class PlayFabAccountManager : MonoBehaviour
         }
 
         StartCoroutine(ExecuteCloudScriptCoroutine(request, response));
+    }
+
+    //RunCloudScript that answers through runCloudScriptResponse: the results, them as JSON, and a line for the log
+    public void RunCloudScriptAPI(string scriptName, object param)
+    {
+        RunCloudScript(scriptName, param, (receivedData, result) =>
+        {
+            if (runCloudScriptResponse != null)
+                runCloudScriptResponse(receivedData, JsonWrapper.SerializeObject(receivedData), scriptName + (result ? " succeeded" : " failed"));
+        });
     }
 
     private IEnumerator ExecuteCloudScriptCoroutine(ExecuteCloudScriptRequest request, RunCloudScriptResponseDelegate response)
@@ -942,6 +960,10 @@ public class PlayFabAccountManager : MonoBehaviour
         {
             ConfirmConnection();
             CatalogData.Instance.ServerUpdateCatalogData(result.Catalog);
+            if (updatedLatestCatalog != null)
+            {
+                updatedLatestCatalog(result.Catalog);
+            }
             if (resultAction != null)
             {
                 resultAction(true);
@@ -1027,6 +1049,13 @@ public class PlayFabAccountManager : MonoBehaviour
                 resultAction(false);
             }
         }, null);
+    }
+
+    public void AddPlayerCurrency(string currency, int amount)
+    {
+        PlayFabClientAPI.AddUserVirtualCurrency(new AddUserVirtualCurrencyRequest { VirtualCurrency = currency, Amount = amount },
+        (result) => { ConfirmConnection(); GetCurrentCurrency(); },
+        (error) => { LastPlayFabError = error; CheckConnectionError(error, "None"); });
     }
 
     public void GetCurrentInventory(Action<bool> resultAction = null)
@@ -1255,6 +1284,11 @@ public class PlayFabAccountManager : MonoBehaviour
                 UnityEngine.Debug.Log("onPurchaseItemError : " + error.ErrorMessage + " code : " + error.Error);
                 response(null, false);
             }, null);
+    }
+
+    public void PurchaseItem(string itemId, int price)
+    {
+        PurchaseItem(itemId, price, (itemIds, result) => { });
     }
 
     private void RemoveConsumedItem(string itemId)

@@ -1,0 +1,4 @@
+// Own namespaces that files still name in `using` lines; nothing in them is used any more.
+namespace GameEnumerators { }
+namespace GameStates { }
+namespace PlayerDefinitionData { }
