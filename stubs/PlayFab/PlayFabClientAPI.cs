@@ -316,6 +316,18 @@ namespace PlayFab
             });
         }
 
+        public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            Answer(request, resultCallback, errorCallback, customData, () =>
+            {
+                Player player = Server.Session();
+                int balance = player.Currency.GetValueOrDefault(request.VirtualCurrency) + request.Amount;
+                player.Currency[request.VirtualCurrency] = balance;
+                Server.Save();
+                return new ModifyUserVirtualCurrencyResult { PlayFabId = player.PlayFabId, VirtualCurrency = request.VirtualCurrency, BalanceChange = request.Amount, Balance = balance };
+            });
+        }
+
         // Receipts are never valid here: no store is behind this stand-in.
         public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {

@@ -90,6 +90,12 @@ namespace PlayFab.ClientModels
         public int RemainingUses;
     }
 
+    public class AddUserVirtualCurrencyRequest : PlayFabRequestCommon
+    {
+        public string VirtualCurrency;
+        public int Amount;
+    }
+
     public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon
     {
         public string PlayFabId;
