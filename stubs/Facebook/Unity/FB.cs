@@ -53,9 +53,17 @@ namespace Facebook.Unity
         }
     }
 
+    class GraphResult : IGraphResult
+    {
+        public string Error { get; set; }
+        public bool Cancelled { get { return false; } }
+        public string RawResult { get; set; }
+    }
+
     public static class FB
     {
         static string accountId, accountToken;
+        static int posts;
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return CurrentToken != null; } }
@@ -74,6 +82,7 @@ namespace Facebook.Unity
             accountId = accountToken = null;
             CurrentToken = null;
             IsInitialized = false;
+            posts = 0;
         }
 
         public static void Init(InitDelegate onInitComplete)
@@ -112,6 +121,22 @@ namespace Facebook.Unity
                     result.AccessToken = CurrentToken;
                     result.RawResult = Newtonsoft.Json.JsonConvert.SerializeObject(new { user_id = accountId, access_token = accountToken });
                 }
+                if (callback != null)
+                    callback(result);
+            });
+        }
+
+        // A graph call answers on a later frame: an error while no one is logged in, else a success
+        // naming the new object's id (nothing is sent anywhere).
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
+        {
+            EngineLoop.NextFrame(() =>
+            {
+                GraphResult result = new GraphResult();
+                if (!IsLoggedIn)
+                    result.Error = "An active access token must be used to query information about the current user.";
+                else
+                    result.RawResult = "{\"id\":\"" + ++posts + "\"}";
                 if (callback != null)
                     callback(result);
             });

@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine.WWWForm: keeps the fields and files the code adds (nothing is sent).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+  public class WWWForm
+  {
+    internal readonly Dictionary<string, string> fields = new Dictionary<string, string>();
+    internal readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+
+    public void AddField(string fieldName, string value)
+    {
+      fields[fieldName] = value;
+    }
+
+    public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
+    {
+      files[fieldName] = contents;
+    }
+  }
+}
