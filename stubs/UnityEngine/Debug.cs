@@ -7,7 +7,8 @@ namespace UnityEngine
 
   public static class Debug
   {
-    public static bool isDebugBuild = true;
+    // A player (release) build.
+    public static bool isDebugBuild { get { return false; } }
 
     public static void Log(object message) { Write(LogType.Log, message); }
     public static void Log(object message, Object context) { Write(LogType.Log, message); }

@@ -9,20 +9,19 @@ namespace UnityEngine
   public static class PlayerPrefs
   {
     static Dictionary<string, object> values;
-
-    static string FilePath
-    {
-      get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
-    }
+    static string filePath;
 
     static Dictionary<string, object> Values
     {
       get
       {
         if (values == null)
-          values = File.Exists(FilePath)
-            ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath))
+        {
+          filePath = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+          values = File.Exists(filePath)
+            ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(filePath))
             : new Dictionary<string, object>();
+        }
         return values;
       }
     }
@@ -68,7 +67,7 @@ namespace UnityEngine
     public static void Save()
     {
       if (values != null)
-        File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
+        File.WriteAllText(filePath, JsonConvert.SerializeObject(values, Formatting.Indented));
     }
 
     // The next use reads the file again (from the current persistentDataPath).
