@@ -1,7 +1,9 @@
 // Stand-in for Unity's Instantiate: copies an object with its components and children. Fields are
 // copied as Unity serializes them (public or [SerializeField], of serializable types; the engine
 // stand-ins' own components copy all their fields); references to objects inside the copy point to
-// the copy's objects. Awake runs on the copy once it is built, if it is active.
+// the copy's objects. Awake runs on the copy once it is built, if it is active. Also fills a new
+// component's empty serialized fields as Unity's serializer does (strings "", empty lists and arrays,
+// new instances of serializable classes).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,15 +74,38 @@ namespace UnityEngine
 
     static void CopyFields(object from, object to, Dictionary<object, object> map)
     {
-      bool engineType = from.GetType().Assembly == typeof(Object).Assembly;
-      for (Type t = from.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+      foreach (FieldInfo f in SerializedFields(from.GetType()))
+        f.SetValue(to, Copy(f.GetValue(from), map));
+    }
+
+    static IEnumerable<FieldInfo> SerializedFields(Type type)
+    {
+      bool engineType = type.Assembly == typeof(Object).Assembly;
+      for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
         foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        {
-          if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !Serializable(f.FieldType))
-            continue;
-          if (engineType || f.IsPublic || f.IsDefined(typeof(SerializeField), false))
-            f.SetValue(to, Copy(f.GetValue(from), map));
-        }
+          if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && Serializable(f.FieldType)
+            && (engineType || f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+            yield return f;
+    }
+
+    internal static void FillSerialized(object target, int depth)
+    {
+      foreach (FieldInfo f in SerializedFields(target.GetType()))
+      {
+        Type t = f.FieldType;
+        if (f.GetValue(target) != null || t.IsValueType || typeof(Object).IsAssignableFrom(t))
+          continue;
+        object value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : depth < 7 ? New(t) : null;
+        if (value != null && !(value is string) && !(value is Array))
+          FillSerialized(value, depth + 1);
+        f.SetValue(target, value);
+      }
+    }
+
+    static object New(Type type)
+    {
+      return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+        ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
     }
 
     static bool Serializable(Type t)
@@ -122,9 +147,7 @@ namespace UnityEngine
           listCopy.Add(Copy(item, map));
         return listCopy;
       }
-      Type type = value.GetType();
-      copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-        ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+      copy = New(value.GetType());
       map[value] = copy;
       CopyFields(value, copy, map);
       return copy;

@@ -1,9 +1,21 @@
-// Stand-in for UnityEngine.Debug: log lines go to the console and to Application.logMessageReceived.
+// Stand-in for UnityEngine.Debug (log lines go to the console and to Application.logMessageReceived)
+// and UnityException.
 using System;
 
 namespace UnityEngine
 {
   public enum LogType { Error, Assert, Warning, Log, Exception }
+
+  public class UnityException : Exception
+  {
+    public UnityException()
+    {
+    }
+
+    public UnityException(string message) : base(message)
+    {
+    }
+  }
 
   public static class Debug
   {

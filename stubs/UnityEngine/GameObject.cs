@@ -87,6 +87,7 @@ namespace UnityEngine
         if (GetComponent(req.m_Type0) == null)
           AddComponent(req.m_Type0);
       Component c = (Component)Activator.CreateInstance(type, true);
+      Cloner.FillSerialized(c, 0);
       c.gameObject = this;
       components.Add(c);
       if (activeInHierarchy)
