@@ -42,6 +42,16 @@ namespace UnityEngine
       Engine.Frame();
     }
 
+    // Start and test hook: a prefab, i.e. an object outside every scene that never wakes or updates
+    // (nor do the components and children put under it) and that Instantiate copies as a live object.
+    public static GameObject NewPrefab(string name)
+    {
+      GameObject prefab = new GameObject(name);
+      prefab.isPrefab = true;
+      prefab.sceneData = null;
+      return prefab;
+    }
+
     public static void RunFrames(int count)
     {
       for (int i = 0; i < count; i++)

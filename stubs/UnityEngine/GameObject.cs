@@ -12,6 +12,7 @@ namespace UnityEngine
     internal List<Component> components = new List<Component>();
     internal SceneManagement.SceneData sceneData;
     internal bool active = true;
+    internal bool isPrefab;
 
     public string tag = "Untagged";
     public int layer;
@@ -56,7 +57,7 @@ namespace UnityEngine
       get
       {
         Transform parent = transform.parent;
-        return active && !destroyed && (parent == null || parent.gameObject.activeInHierarchy);
+        return active && !destroyed && !isPrefab && (parent == null || parent.gameObject.activeInHierarchy);
       }
     }
 
