@@ -12,6 +12,7 @@ namespace UnityEngine
     internal List<Component> components = new List<Component>();
     internal SceneManagement.SceneData sceneData;
     internal bool active = true;
+    internal bool isPrefab;
 
     public string tag = "Untagged";
     public int layer;
@@ -56,7 +57,7 @@ namespace UnityEngine
       get
       {
         Transform parent = transform.parent;
-        return active && !destroyed && (parent == null || parent.gameObject.activeInHierarchy);
+        return active && !destroyed && !isPrefab && (parent == null || parent.gameObject.activeInHierarchy);
       }
     }
 
@@ -87,6 +88,7 @@ namespace UnityEngine
         if (GetComponent(req.m_Type0) == null)
           AddComponent(req.m_Type0);
       Component c = (Component)Activator.CreateInstance(type, true);
+      Cloner.FillSerialized(c, 0);
       c.gameObject = this;
       components.Add(c);
       if (activeInHierarchy)
