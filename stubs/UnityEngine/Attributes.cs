@@ -8,9 +8,6 @@ namespace UnityEngine
   public sealed class HideInInspector : Attribute { }
   [AttributeUsage(AttributeTargets.Field)] public class PropertyAttribute : Attribute { }
   public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-  public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-  public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-  public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
   public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
   [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
   public sealed class RequireComponent : Attribute
@@ -19,5 +16,4 @@ namespace UnityEngine
     public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
   }
   [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-  [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 }

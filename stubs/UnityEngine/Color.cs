@@ -22,12 +22,7 @@ namespace UnityEngine
     public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
     public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
     public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-    public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-    public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-    public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
-    public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
     public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-    public static Color gray { get { return grey; } }
 
     public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
     public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
@@ -83,17 +78,5 @@ namespace UnityEngine
       this.height = height;
     }
 
-    public Vector2 position { get { return new Vector2(x, y); } }
-    public Vector2 size { get { return new Vector2(width, height); } }
-    public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-    public float xMin { get { return x; } }
-    public float yMin { get { return y; } }
-    public float xMax { get { return x + width; } }
-    public float yMax { get { return y + height; } }
-
-    public bool Contains(Vector2 p)
-    {
-      return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax;
-    }
   }
 }

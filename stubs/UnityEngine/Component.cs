@@ -49,11 +49,6 @@ namespace UnityEngine
       return owner.GetComponent(type);
     }
 
-    public T[] GetComponents<T>()
-    {
-      return owner.GetComponents<T>();
-    }
-
     public T GetComponentInChildren<T>()
     {
       return owner.GetComponentInChildren<T>(false);
@@ -77,11 +72,6 @@ namespace UnityEngine
     public T[] GetComponentsInChildren<T>(bool includeInactive)
     {
       return owner.GetComponentsInChildren<T>(includeInactive);
-    }
-
-    public T GetComponentInParent<T>()
-    {
-      return owner.GetComponentInParent<T>();
     }
 
     public void SendMessage(string methodName)
@@ -151,11 +141,6 @@ namespace UnityEngine
   public class MonoBehaviour : Behaviour
   {
     [NonSerialized] internal bool started;
-
-    public static void print(object message)
-    {
-      Debug.Log(message);
-    }
 
     public Coroutine StartCoroutine(IEnumerator routine)
     {

@@ -74,7 +74,6 @@ namespace UnityEngine
     Action<AsyncOperation> onCompleted;
 
     public bool allowSceneActivation = true;
-    public int priority;
     public bool isDone { get; private set; }
     public float progress { get { return progressValue; } internal set { progressValue = value; } }
 

@@ -109,13 +109,6 @@ namespace UnityEngine
       return null;
     }
 
-    public T[] GetComponents<T>()
-    {
-      List<T> found = new List<T>();
-      Collect(found, false, true);
-      return found.ToArray();
-    }
-
     public T GetComponentInChildren<T>()
     {
       return GetComponentInChildren<T>(false);
@@ -144,17 +137,6 @@ namespace UnityEngine
       List<T> found = new List<T>();
       Collect(found, true, includeInactive);
       return found.ToArray();
-    }
-
-    public T GetComponentInParent<T>()
-    {
-      for (Transform t = transform; t != null; t = t.parent)
-      {
-        T found = t.gameObject.GetComponent<T>();
-        if (found != null && t.gameObject.activeInHierarchy)
-          return found;
-      }
-      return default(T);
     }
 
     void Collect<T>(List<T> found, bool children, bool includeInactive)
@@ -194,26 +176,6 @@ namespace UnityEngine
           return t.gameObject;
       }
       return null;
-    }
-
-    public static GameObject FindWithTag(string tag)
-    {
-      return FindGameObjectWithTag(tag);
-    }
-
-    public static GameObject FindGameObjectWithTag(string tag)
-    {
-      GameObject[] found = FindGameObjectsWithTag(tag);
-      return found.Length > 0 ? found[0] : null;
-    }
-
-    public static GameObject[] FindGameObjectsWithTag(string tag)
-    {
-      List<GameObject> found = new List<GameObject>();
-      foreach (GameObject go in Engine.AllObjects())
-        if (go.tag == tag && go.activeInHierarchy)
-          found.Add(go);
-      return found.ToArray();
     }
 
     public void SendMessage(string methodName)

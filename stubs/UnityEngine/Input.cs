@@ -48,7 +48,6 @@ namespace UnityEngine
       return GetKeyDown(key);
     }
 
-    public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
     public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
     public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 

@@ -100,12 +100,6 @@ namespace UnityEngine
       set { rotation = Quaternion.Euler(value); }
     }
 
-    public Vector3 localEulerAngles
-    {
-      get { return localRotation.eulerAngles; }
-      set { localRotation = Quaternion.Euler(value); }
-    }
-
     public Vector3 TransformPoint(Vector3 p)
     {
       return position + rotation * Vector3.Scale(lossyScale, p);
@@ -185,8 +179,6 @@ namespace UnityEngine
 
   public sealed class RectTransform : Transform
   {
-    public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-    public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
     public Vector2 pivot = new Vector2(0.5f, 0.5f);
     public Vector2 sizeDelta = new Vector2(100f, 100f);
 
@@ -212,11 +204,6 @@ namespace UnityEngine
     {
       sizeDelta = max - min;
       anchoredPosition = min + Vector2.Scale(sizeDelta, pivot);
-    }
-
-    public Rect rect
-    {
-      get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
     }
   }
 }

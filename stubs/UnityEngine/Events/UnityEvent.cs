@@ -49,12 +49,4 @@ namespace UnityEngine.Events
     public void RemoveListener(UnityAction<T0> call) { Remove(call); }
     public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in Listeners()) call(arg0); }
   }
-
-  [Serializable]
-  public class UnityEvent<T0, T1> : UnityEventBase
-  {
-    public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-    public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-    public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> call in Listeners()) call(arg0, arg1); }
-  }
 }

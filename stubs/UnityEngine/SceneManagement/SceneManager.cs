@@ -26,7 +26,6 @@ namespace UnityEngine.SceneManagement
 
     public string name { get { return data == null ? null : data.name; } }
     public bool isLoaded { get { return data != null && data.isLoaded; } }
-    public int handle { get { return data == null ? 0 : data.GetHashCode(); } }
 
     public bool IsValid()
     {
@@ -45,7 +44,7 @@ namespace UnityEngine.SceneManagement
     public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
     public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
     public override bool Equals(object o) { return o is Scene && this == (Scene)o; }
-    public override int GetHashCode() { return handle; }
+    public override int GetHashCode() { return data == null ? 0 : data.GetHashCode(); }
   }
 
   public static class SceneManager
@@ -57,7 +56,6 @@ namespace UnityEngine.SceneManagement
     static Dictionary<string, Action> builders = new Dictionary<string, Action>();
 
     public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-    public static event UnityAction<Scene> sceneUnloaded;
 
     static SceneManager()
     {
@@ -82,11 +80,6 @@ namespace UnityEngine.SceneManagement
     internal static SceneData KeptScene
     {
       get { return kept; }
-    }
-
-    public static int sceneCount
-    {
-      get { return loaded.Count; }
     }
 
     public static Scene GetActiveScene()
@@ -185,8 +178,6 @@ namespace UnityEngine.SceneManagement
       scene.isLoaded = false;
       if (active == scene)
         active = loaded.Count > 0 ? loaded[0] : null;
-      if (sceneUnloaded != null)
-        sceneUnloaded(new Scene(scene));
     }
 
     // The first scene before any load is an empty, unnamed one.
@@ -199,7 +190,6 @@ namespace UnityEngine.SceneManagement
       building = null;
       builders.Clear();
       sceneLoaded = null;
-      sceneUnloaded = null;
     }
   }
 }
