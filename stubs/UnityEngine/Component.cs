@@ -154,7 +154,10 @@ namespace UnityEngine
 
     public Coroutine StartCoroutine(string methodName, object value)
     {
-      return StartCoroutine((IEnumerator)Messages.Invoke(this, methodName, value));
+      Coroutine c = StartCoroutine((IEnumerator)Messages.Invoke(this, methodName, value));
+      if (c != null)
+        c.methodName = methodName;
+      return c;
     }
 
     public void StopCoroutine(Coroutine routine)
