@@ -49,11 +49,6 @@ namespace UnityEngine
       return owner.GetComponent(type);
     }
 
-    public T[] GetComponents<T>()
-    {
-      return owner.GetComponents<T>();
-    }
-
     public T GetComponentInChildren<T>()
     {
       return owner.GetComponentInChildren<T>(false);
@@ -77,11 +72,6 @@ namespace UnityEngine
     public T[] GetComponentsInChildren<T>(bool includeInactive)
     {
       return owner.GetComponentsInChildren<T>(includeInactive);
-    }
-
-    public T GetComponentInParent<T>()
-    {
-      return owner.GetComponentInParent<T>();
     }
 
     public void SendMessage(string methodName)
@@ -152,11 +142,6 @@ namespace UnityEngine
   {
     [NonSerialized] internal bool started;
 
-    public static void print(object message)
-    {
-      Debug.Log(message);
-    }
-
     public Coroutine StartCoroutine(IEnumerator routine)
     {
       return Engine.StartCoroutine(this, routine);
@@ -169,7 +154,10 @@ namespace UnityEngine
 
     public Coroutine StartCoroutine(string methodName, object value)
     {
-      return StartCoroutine((IEnumerator)Messages.Invoke(this, methodName, value));
+      Coroutine c = StartCoroutine((IEnumerator)Messages.Invoke(this, methodName, value));
+      if (c != null)
+        c.methodName = methodName;
+      return c;
     }
 
     public void StopCoroutine(Coroutine routine)
