@@ -139,6 +139,13 @@ namespace UnityEngine
       return found.ToArray();
     }
 
+    public T[] GetComponents<T>()
+    {
+      List<T> found = new List<T>();
+      Collect(found, false, true);
+      return found.ToArray();
+    }
+
     void Collect<T>(List<T> found, bool children, bool includeInactive)
     {
       if (!includeInactive && !activeInHierarchy)
@@ -176,6 +183,11 @@ namespace UnityEngine
           return t.gameObject;
       }
       return null;
+    }
+
+    public static GameObject[] FindGameObjectsWithTag(string tag)
+    {
+      return Array.FindAll(Engine.AllObjects(), go => go.tag == tag && go.activeInHierarchy);
     }
 
     public void SendMessage(string methodName)

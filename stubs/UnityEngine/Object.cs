@@ -109,6 +109,12 @@ namespace UnityEngine
         Engine.ScheduleDestroy(obj, t);
     }
 
+    // Unity's older name for Destroy.
+    public static void DestroyObject(Object obj, float t = 0f)
+    {
+      Destroy(obj, t);
+    }
+
     public static void DestroyImmediate(Object obj)
     {
       if (!IsNull(obj))

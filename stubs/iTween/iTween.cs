@@ -173,13 +173,13 @@ public class iTween : MonoBehaviour
       case "easeInQuad":
         return t * t;
       case "easeOutQuart":
-        return 1f - Mathf.Pow(1f - t, 4f);
+        return 1f - (float)Math.Pow(1f - t, 4f);
       case "easeInOutCubic":
-        return t < 0.5f ? 4f * t * t * t : 1f - Mathf.Pow(2f - 2f * t, 3f) / 2f;
+        return t < 0.5f ? 4f * t * t * t : 1f - (float)Math.Pow(2f - 2f * t, 3f) / 2f;
       case "easeOutBack":
-        return 1f + 2.70158f * Mathf.Pow(t - 1f, 3f) + 1.70158f * Mathf.Pow(t - 1f, 2f);
+        return 1f + 2.70158f * (float)Math.Pow(t - 1f, 3f) + 1.70158f * (float)Math.Pow(t - 1f, 2f);
       default:
-        return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
+        return t >= 1f ? 1f : 1f - (float)Math.Pow(2f, -10f * t);
     }
   }
 }
