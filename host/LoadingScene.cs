@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -34,6 +35,8 @@ public static class LoadingScene
       {
         m.GameCredentials = m.gameObject.AddComponent<PlayfabGameCredentials>();
         m.GameCredentials.TitleId = TitleId;
+        m.GameCredentials.GemsId = "GM";
+        m.GameCredentials.TokensId = "TK";
       }).gameObject,
       Add<GameSceneManager>(m => m.FirstSceneToLoad = SceneList.Scenes.Landing).gameObject,
       Add<VersionNumber>().gameObject,
@@ -66,7 +69,13 @@ public static class LoadingScene
         m.AppleSocialController = m.gameObject.AddComponent<GameCenterController>();
       }).gameObject,
       Add<FacebookController>().gameObject,
-      Add<LanguageTextController>().gameObject,
+      Add<LanguageTextController>(m =>
+      {
+        // The language texts are assets that are not here: each language gets an empty table.
+        m.Languages = new List<LanguageEntrySource>();
+        foreach (string language in new[] { "English", "French", "Italian", "German", "Spanish" })
+          m.Languages.Add(new LanguageEntrySource { language = language, sourceList = new List<TextAsset> { new TextAsset("{}") } });
+      }).gameObject,
       Add<TimedEventManager>().gameObject,
       Add<GameAssetList>().gameObject,
       Add<LoadingScreen>(m =>
