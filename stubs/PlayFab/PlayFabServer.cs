@@ -79,13 +79,9 @@ namespace PlayFab
                 ? JsonConvert.DeserializeObject<State>(File.ReadAllText(statePath)) : new State();
         }
 
-        // The engine stand-in's Application.persistentDataPath (looked up by name, as it lives in
-        // another folder of this assembly), else the PERSISTENT_DATA_PATH setting it is made from.
         static string DataFolder()
         {
-            Type application = typeof(PlayFabServer).Assembly.GetType("UnityEngine.Application");
-            string path = application?.GetProperty("persistentDataPath")?.GetValue(null) as string;
-            return string.IsNullOrEmpty(path) ? Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") : path;
+            return UnityEngine.Application.persistentDataPath;
         }
 
         // Read at first use.
