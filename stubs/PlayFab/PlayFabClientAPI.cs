@@ -21,6 +21,8 @@ namespace PlayFab
                 TResult result;
                 try
                 {
+                    if (Server.Unavailable)
+                        throw Refuse(PlayFabErrorCode.ServiceUnavailable, "Cannot reach the server");
                     result = work();
                 }
                 catch (Server.Refusal refusal)

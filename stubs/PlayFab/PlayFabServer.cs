@@ -66,12 +66,17 @@ namespace PlayFab
         static Dictionary<string, Func<CloudScriptCall, object>> cloudScripts = new Dictionary<string, Func<CloudScriptCall, object>>();
         static PlayerRecord session;
 
+        // Test hook: while set, the server cannot be reached; every client call answers
+        // ServiceUnavailable (as with no connection).
+        public static bool Unavailable;
+
         // Forgets everything in memory and the client's session, then reads the title data file and the
         // saved state of the current persistent-data folder again (a fresh folder gives an empty server).
         public static void Reset()
         {
             cloudScripts.Clear();
             session = null;
+            Unavailable = false;
             title = TitleDataFile.Read(Environment.GetEnvironmentVariable("PLAYFAB_TITLE_DATA"));
             string folder = DataFolder();
             statePath = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, "playfab-server.json");
