@@ -8,6 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static MiscMenuScene;
+using static TestEngine;
 
 public class MiscMenuJobTests
 {

@@ -5,36 +5,11 @@ using System.Reflection;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
 // What the settings, spells and other menu tests build: objects with blank placeholders for the
-// inspector references they read, the Landing scene's menu objects, and a start with the server
-// seeded first.
+// inspector references they read, and the Landing scene's menu objects.
 public static class MiscMenuScene
 {
-  // A start whose server holds what seed put there before the game logs in.
-  public static void StartLoggedIn(Action seed)
-  {
-    TestEngine.Fresh();
-    seed();
-    Launch();
-  }
-
-  // The Loading scene as the start builds it, run until the game has logged in and moved on.
-  public static void Launch()
-  {
-    LoadingScene.Register();
-    SceneManager.LoadScene(SceneList.Scenes.Loading.ToString());
-    RunUntil(() => SceneManager.GetActiveScene().name == GameSceneManager.SceneToLoad, 600);
-    EngineLoop.RunFrames(120);
-  }
-
-  public static void RunUntil(Func<bool> done, int maxFrames)
-  {
-    for (int frame = 0; frame < maxFrames && !done(); frame++)
-      EngineLoop.RunFrame();
-  }
-
   // A live object holding T: setup gives the inspector values, the references left empty get
   // placeholders, then it wakes.
   public static T Live<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static MiscMenuScene;
+using static TestEngine;
 
 public class SettingsSpellJobTests
 {

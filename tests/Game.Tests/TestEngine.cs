@@ -36,15 +36,28 @@ public static class TestEngine
   }
 
   // Builds the Loading scene as the start does and runs frames until the game has logged a new
-  // player in, loaded its data and moved on to the next scene.
-  public static void StartLoggedIn()
+  // player in, loaded its data and moved on to the next scene; seed fills the server first.
+  public static void StartLoggedIn(Action seed = null)
   {
     Fresh();
+    if (seed != null)
+      seed();
+    Launch();
+  }
+
+  // The Loading scene as the start builds it, run until the game has logged in and moved on.
+  public static void Launch()
+  {
     LoadingScene.Register();
     SceneManager.LoadScene(SceneList.Scenes.Loading.ToString());
-    for (int frame = 0; frame < 600 && SceneManager.GetActiveScene().name != GameSceneManager.SceneToLoad; frame++)
-      EngineLoop.RunFrame();
+    RunUntil(() => SceneManager.GetActiveScene().name == GameSceneManager.SceneToLoad, 600);
     EngineLoop.RunFrames(120);
+  }
+
+  public static void RunUntil(Func<bool> done, int maxFrames)
+  {
+    for (int frame = 0; frame < maxFrames && !done(); frame++)
+      EngineLoop.RunFrame();
   }
 
   // The game keeps its singletons and events in statics, which outlive a test as they outlive a
