@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PlayFab;
-using PlayFab.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -41,8 +40,7 @@ public class AccountJobTests
     PlayFabServer.AddPlayer("AnnLee", "Someone");
     PlayFabServer.FindPlayer(id).DisplayName = "Ann Lee!";
     AccountManager.Instance.GetAccountInfo();
-    List<object> saved = new List<object>();
-    PlayFabServer.SetCloudScript("SaveUniqueUsername", call => { saved.Add(call.FunctionArgument); return "{}"; });
+    List<Dictionary<string, string>> saved = AccountScene.Record("SaveUniqueUsername");
     AccountScene.BuildLanding();
     RegistrationMenuManager menu = AccountScene.Open<RegistrationMenuManager>(true);
     AccountScene.Type(menu.inputEmail, "ann@example.com");
@@ -58,8 +56,8 @@ public class AccountJobTests
     Assert.Equal("AnnLee1", AccountData.Instance.UserInfo.UniqueUserName);
     Assert.True(AccountData.Instance.HasValidEmail());
     Assert.Contains(id, PlayFabServer.SharedGroups["AnnLee1_FriendRequests"].Members);
-    Assert.Single(saved);
-    Console.WriteLine(JsonWrapper.SerializeObject(saved[0]));
+    Assert.Equal("AnnLee1", Assert.Single(saved)["UniqueUsername"]);
+    Assert.Equal(player.Password, saved[0]["UniquePassword"]);
     Assert.True(RewardsController.Instance.HasRewards);
     Assert.False(MenuManager.Instance.IsShowingPleaseWait);
   }
@@ -108,7 +106,7 @@ public class AccountJobTests
     AccountScene.Type(menu.inputName, "Ann");
 
     menu.OnNameButtonPressed();
-    EngineLoop.RunFrames(300);
+    AccountScene.RunUntil(() => PlayFabServer.FindPlayer(id).UserData.ContainsKey(AccountData.kUserDisplayNameKey));
 
     Assert.Equal("Ann1", PlayFabServer.FindPlayer(id).DisplayName);
     Assert.Equal("Ann1", AccountData.Instance.ServerAccount.DisplayName);

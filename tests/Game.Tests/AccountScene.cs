@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using PlayFab;
+using PlayFab.CloudScriptModels;
+using PlayFab.Json;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -9,6 +13,18 @@ using UnityEngine.SceneManagement;
 // themselves as prefabs opened through the menu manager, and a second start in the same folder.
 public static class AccountScene
 {
+  // The exceptions the engine caught and logged since the Landing objects were built.
+  public static readonly List<string> Exceptions = new List<string>();
+
+  static AccountScene()
+  {
+    Application.logMessageReceived += (text, stack, type) =>
+    {
+      if (type == LogType.Exception)
+        Exceptions.Add(text);
+    };
+  }
+
   // Unity fills a scene object's inspector references; here every unset public reference of the
   // component (and, a few levels down, of what it gets) becomes a blank object: a child holding the
   // field's component, or a prefab for a field named ...Prefab. Menus and singletons are left out.
@@ -58,6 +74,7 @@ public static class AccountScene
 
   public static void BuildLanding()
   {
+    Exceptions.Clear();
     Add<EventSystem>();
     Add<SoundManager>();
     Add<MenuNameManager>();
@@ -97,6 +114,27 @@ public static class AccountScene
       MenuManager.Instance.PushMenu(menu.GetComponent<Animator>());
     EngineLoop.RunFrames(2);
     return menu.GetComponent<T>();
+  }
+
+  // Runs frames until the condition holds (at most max frames).
+  public static void RunUntil(Func<bool> done, int max = 300)
+  {
+    for (int frame = 0; frame < max && !done(); frame++)
+      EngineLoop.RunFrame();
+  }
+
+  // The game's own arguments of a cloud-script call (CloudscriptObject.AppArgs).
+  public static Dictionary<string, string> Args(CloudScriptCall call)
+  {
+    return JsonWrapper.DeserializeObject<Dictionary<string, string>>(((JsonObject)call.FunctionArgument)["AppArgs"].ToString());
+  }
+
+  // Answers the cloud-script function with an empty object and keeps the arguments of each call.
+  public static List<Dictionary<string, string>> Record(string script)
+  {
+    List<Dictionary<string, string>> calls = new List<Dictionary<string, string>>();
+    PlayFabServer.SetCloudScript(script, call => { calls.Add(Args(call)); return "{}"; });
+    return calls;
   }
 
   // What is typed into an input field.
