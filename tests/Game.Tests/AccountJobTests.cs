@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -157,5 +158,111 @@ public class AccountJobTests
     Assert.True(ErrorController.Instance.HasAnError);
     Assert.Contains("InvalidEmailOrPassword", ErrorController.ErrorMenu().GetComponentInChildren<ErrorMenu>().BodyText.text);
     Assert.True(errors >= 3, "retried every 1.5 s: " + errors);
+  }
+
+  static CatalogItem Item(string id, string itemClass, string name, uint gems, string customData)
+  {
+    return new CatalogItem
+    {
+      ItemId = id, ItemClass = itemClass, DisplayName = name, CustomData = customData,
+      VirtualCurrencyPrices = gems == 0 ? null : new Dictionary<string, uint> { { "GM", gems } }
+    };
+  }
+
+  // Logged in on the Landing scene with a catalog of two heroes and two spells, holding gems.
+  static string Shop(int gems)
+  {
+    TestEngine.StartLoggedIn();
+    string id = PlayFabServer.CurrentPlayerId;
+    PlayFabServer.Catalog.Add(Item("hero_01", "hero_class", "Ivee", 0, "{\"HERO_BONUS\": \"5\", \"LEVEL_UNLOCK\": \"0\", \"ORDER\": \"1\"}"));
+    PlayFabServer.Catalog.Add(Item("hero_02", "hero_class", "Blayde", 100, "{\"HERO_BONUS\": \"10\", \"LEVEL_UNLOCK\": \"0\", \"ORDER\": \"2\"}"));
+    PlayFabServer.Catalog.Add(Item("spell_01", "spell_class", "Zapulate", 0, "{\"SPELL_BONUS\": \"0\"}"));
+    PlayFabServer.Catalog.Add(Item("spell_02", "spell_class", "Bolto", 40, "{\"SPELL_BONUS\": \"15\"}"));
+    PlayFabServer.AddCurrency(id, "GM", gems);
+    AccountScene.BuildLanding();
+    PlayFabAccountManager.Instance.GetLatestCatalog();
+    AccountManager.Instance.GetCombinedAccountInfo(new List<AccountManager.eAccountDataPayload>
+      { AccountManager.eAccountDataPayload.UserVirtualCurrency, AccountManager.eAccountDataPayload.UserInventory });
+    EngineLoop.RunFrames(3);
+    return id;
+  }
+
+  // The main menu's hero carousel (five slots), with the hero right of the centre tapped.
+  static MainHeroSelectionController HeroCarousel()
+  {
+    MainHeroSelectionController carousel = AccountScene.Add<MainHeroSelectionController>(c =>
+    {
+      for (int i = 0; i < 5; i++)
+      {
+        MainHeroSelectionItem item = new GameObject("Hero" + i).AddComponent<MainHeroSelectionItem>();
+        item.transform.SetParent(c.transform);
+        item.SelectionController = c;
+        c.HeroEntries.Add(AccountScene.Wire(item));
+      }
+    });
+    EngineLoop.RunFrames(2);
+    carousel.HeroEntries.Find(e => e.EntryId == 1).OnPointerUp(null);
+    return carousel;
+  }
+
+  [Fact]
+  public void BuyingAHeroWithEnoughGemsUnlocksIt()
+  {
+    string id = Shop(150);
+    MainHeroSelectionController carousel = HeroCarousel();
+    Assert.True(carousel.PurchaseButton.activeSelf);
+    Assert.Equal("100", carousel.UnlockCost.text);
+
+    carousel.PurchasePressed();
+    EngineLoop.RunFrames(5);
+
+    Assert.Contains(PlayFabServer.FindPlayer(id).Inventory, i => i.ItemId == "hero_02");
+    Assert.Equal(50, PlayFabServer.FindPlayer(id).Currency["GM"]);
+    Assert.Equal(50, GemData.Instance.Gems);
+    Assert.False(HeroData.Instance.HeroDataWithName("Blayde").locked);
+    Assert.Equal(15u, HeroData.Instance.HeroBonus);
+    Assert.NotNull(RewardsController.RewardsMenu().GetComponentInChildren<HeroRewardScript>());
+    Assert.Empty(AccountScene.Exceptions);
+  }
+
+  [Fact]
+  public void BuyingAHeroTheServerFindsTooFewGemsForGrantsNothing()
+  {
+    string id = Shop(150);
+    MainHeroSelectionController carousel = HeroCarousel();
+    PlayFabServer.AddCurrency(id, "GM", -80);
+
+    carousel.PurchasePressed();
+    EngineLoop.RunFrames(5);
+
+    Assert.Empty(PlayFabServer.FindPlayer(id).Inventory);
+    Assert.Equal(70, PlayFabServer.FindPlayer(id).Currency["GM"]);
+    Assert.Equal(PlayFabErrorCode.InsufficientFunds, PlayFabAccountManager.LastPlayFabError.Error);
+    Assert.Equal(AccountManager.ePurchaseResult.Fail, AccountManager.PurchaseResult);
+    Assert.True(HeroData.Instance.HeroDataWithName("Blayde").locked);
+    Assert.Contains("NOT_ENOUGH_GEMS", ErrorController.ErrorMenu().GetComponentInChildren<ErrorMenu>().BodyText.text);
+    Assert.False(RewardsController.Instance.HasRewards);
+    Assert.Empty(AccountScene.Exceptions);
+  }
+
+  [Fact]
+  public void BuyingASpellWithGemsUnlocksItAndClosesItsMenu()
+  {
+    string id = Shop(100);
+    SpellDetailsMenuManager menu = AccountScene.Open<SpellDetailsMenuManager>();
+    menu.spellData = SpellData.Instance.SpellDataAtIndex(1);
+    menu.UpdateFields();
+    Assert.Equal("40", menu.unlockCost.text);
+
+    menu.PurchaseSpell();
+    EngineLoop.RunFrames(5);
+
+    Assert.Contains(PlayFabServer.FindPlayer(id).Inventory, i => i.ItemId == "spell_02");
+    Assert.Equal(60, PlayFabServer.FindPlayer(id).Currency["GM"]);
+    Assert.Contains("spell_02", SpellData.Instance.SpellsUnlocked);
+    Assert.Equal(15u, SpellData.Instance.SpellBonus);
+    Assert.NotNull(RewardsController.RewardsMenu().GetComponentInChildren<SpellRewardScript>());
+    Assert.Null(MenuManager.Instance.GetCurrentMenu());
+    Assert.Empty(AccountScene.Exceptions);
   }
 }

@@ -62,12 +62,15 @@ public static class AccountScene
     return prefab;
   }
 
-  // A scene object whose Awake sees its wired references, as in Unity.
-  public static T Add<T>(string name = null) where T : Component
+  // A scene object whose Awake sees its wired references (those setup gives, then blanks), as in Unity.
+  public static T Add<T>(Action<T> setup = null) where T : Component
   {
-    GameObject go = new GameObject(name ?? typeof(T).Name);
+    GameObject go = new GameObject(typeof(T).Name);
     go.SetActive(false);
-    T component = Wire(go.AddComponent<T>());
+    T component = go.AddComponent<T>();
+    if (setup != null)
+      setup(component);
+    Wire(component);
     go.SetActive(true);
     return component;
   }
