@@ -44,7 +44,7 @@ public class AccountJobTests
     List<Dictionary<string, string>> saved = AccountScene.Record("SaveUniqueUsername");
     AccountScene.BuildLanding();
     RegistrationMenuManager menu = AccountScene.Open<RegistrationMenuManager>(true);
-    AccountScene.Type(menu.inputEmail, "ann@example.com");
+    menu.inputEmail.OnFieldChanged("ann@example.com");
 
     menu.OnConfirmPressed();
     EngineLoop.RunFrames(30);
@@ -80,8 +80,8 @@ public class AccountJobTests
     string bea = EmailPlayer("bea@example.com", "secret99");
     AccountScene.BuildLanding();
     LinkAccountMenuManager menu = AccountScene.Open<LinkAccountMenuManager>();
-    AccountScene.Type(menu.newEmail, "bea@example.com");
-    AccountScene.Type(menu.newPassword, "secret99");
+    menu.newEmail.OnFieldChanged("bea@example.com");
+    menu.newPassword.OnFieldChanged("secret99");
 
     menu.LinkButtonPressed();
     EngineLoop.RunFrames(5);
@@ -104,7 +104,7 @@ public class AccountJobTests
     PlayFabServer.AddPlayer("someone", "Ann");
     AccountScene.BuildLanding();
     EmpireMenuManager menu = AccountScene.Open<EmpireMenuManager>();
-    AccountScene.Type(menu.inputName, "Ann");
+    menu.inputName.OnFieldChanged("Ann");
 
     menu.OnNameButtonPressed();
     AccountScene.RunUntil(() => PlayFabServer.FindPlayer(id).UserData.ContainsKey(AccountData.kUserDisplayNameKey));
@@ -263,6 +263,116 @@ public class AccountJobTests
     Assert.Equal(15u, SpellData.Instance.SpellBonus);
     Assert.NotNull(RewardsController.RewardsMenu().GetComponentInChildren<SpellRewardScript>());
     Assert.Null(MenuManager.Instance.GetCurrentMenu());
+    Assert.Empty(AccountScene.Exceptions);
+  }
+
+  [Fact]
+  public void UniqueUsernamesKeepLettersAndDigitsSkipTakenNamesAndPasswordsAreHex()
+  {
+    TestEngine.StartLoggedIn();
+    PlayFabServer.AddPlayer("Joe9", "x");
+    PlayFabServer.AddPlayer("Joe91", "y");
+    bool done = false;
+
+    AccountManager.Instance.GenerateUniqueUsername("Jo_e 9!", ok => done = ok);
+    AccountScene.RunUntil(() => done);
+
+    Assert.Equal("Joe92", AccountData.Instance.UserInfo.UniqueUserName);
+    done = false;
+    AccountManager.Instance.GenerateUniqueUsername("Someone else", ok => done = ok);
+    Assert.True(done);
+    Assert.Equal("Joe92", AccountData.Instance.UserInfo.UniqueUserName);
+    string password = AccountManager.Instance.GenerateUniquePassword(32);
+    Assert.Matches("^[0-9a-f]{32}$", password);
+    Assert.NotEqual(password, AccountManager.Instance.GenerateUniquePassword(32));
+    Assert.Equal(AccountData.LinkPasswordLength, AccountManager.Instance.GenerateUniquePassword(AccountData.LinkPasswordLength).Length);
+    Assert.Throws<ArgumentOutOfRangeException>(() => AccountManager.Instance.GenerateUniquePassword(33));
+  }
+
+  [Fact]
+  public void VersionsCompareByPartsAndAnOutdatedCriticalVersionStopsUserData()
+  {
+    TestEngine.StartLoggedIn();
+    AccountData data = AccountData.Instance;
+    Assert.Equal(10203, data.VersionToValue("1.2.3"));
+    Assert.Equal(100001, data.VersionToValue("10.0.1"));
+    Assert.Equal(0, data.VersionToValue("1.2"));
+    PlayFabServer.PlayerRecord player = PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId);
+    List<AccountManager.eAccountDataPayload> titleAndUser = new List<AccountManager.eAccountDataPayload>
+      { AccountManager.eAccountDataPayload.TitleData, AccountManager.eAccountDataPayload.UserData };
+    Action<string, string, string> serve = (latest, critical, name) =>
+    {
+      PlayFabServer.TitleData["VersionData"] = "{\"android\": {\"latestId\": \"" + latest + "\", \"lastCriticalId\": \"" + critical + "\"}}";
+      player.UserData[AccountData.kUserDisplayNameKey] = new UserDataRecord { Value = name };
+      AccountManager.Instance.GetCombinedAccountInfo(titleAndUser);
+      EngineLoop.RunFrames(2);
+    };
+
+    serve("1.1.0", "1.0.0", "Zed");
+    Assert.False(data.HasLatestVersion);
+    Assert.True(data.HasLatestCriticalVersion);
+    Assert.Equal("Zed", data.UserInfo.DisplayName);
+
+    serve("1.1.0", "1.0.1", "Yan");
+    Assert.False(data.HasLatestCriticalVersion);
+    Assert.Equal("Zed", data.UserInfo.DisplayName);
+  }
+
+  [Fact]
+  public void ChangedUserDataGoesToTheServerNineKeysEveryFourSeconds()
+  {
+    TestEngine.StartLoggedIn();
+    Dictionary<string, UserDataRecord> server = PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId).UserData;
+    AccountScene.RunUntil(() => !UserTitleData.Instance.dataChanged);
+    for (int i = 0; i < 12; i++)
+      UserTitleData.Instance.UpdateUserData("k" + i, "v" + i);
+    Func<int> sent = () => new List<string>(server.Keys).FindAll(k => k.StartsWith("k")).Count;
+
+    AccountScene.RunUntil(() => sent() > 0);
+    Assert.Equal(9, sent());
+    UserTitleData.Instance.UpdateUserData("k11", "changed");
+    UserTitleData.Instance.UpdateUserData("k0", "v0");
+    UserTitleData.Instance.RemoveUserData("k1");
+    EngineLoop.RunFrames(200);
+    Assert.Equal(9, sent());
+    AccountScene.RunUntil(() => sent() != 9, 60);
+
+    Assert.Equal(11, sent());
+    Assert.False(server.ContainsKey("k1"));
+    Assert.Equal("changed", server["k11"].Value);
+    Assert.Equal(UserDataPermission.Public, server["k11"].Permission);
+    Assert.False(UserTitleData.Instance.dataChanged);
+  }
+
+  [Fact]
+  public void ALostSessionLogsInAgainAndAnUnreachableServerShowsNoConnectionUntilAnAnswer()
+  {
+    TestEngine.StartLoggedIn();
+    string id = PlayFabServer.CurrentPlayerId;
+    AccountScene.BuildLanding();
+    int logins = 0;
+    AccountLoginController.loggedInEvent += () => logins++;
+    PlayFabServer.Reset();
+
+    AccountManager.Instance.GetUserData();
+    EngineLoop.RunFrames(5);
+
+    Assert.Equal(PlayFabErrorCode.NotAuthenticated, PlayFabAccountManager.LastPlayFabError.Error);
+    Assert.Equal(1, logins);
+    Assert.Equal(id, PlayFabServer.CurrentPlayerId);
+    Assert.False(AccountLoginController.Instance.RefreshingLogin);
+
+    PlayFabAccountManager accounts = PlayFabAccountManager.Instance;
+    Assert.False(accounts.CheckConnectionError(new PlayFabError { Error = PlayFabErrorCode.InvalidParams }));
+    Assert.True(accounts.CheckConnectionError(new PlayFabError { Error = PlayFabErrorCode.ServiceUnavailable }));
+    Assert.Equal(ConnectionManager.eConnection.False, ConnectionManager.Instance.IsConnected);
+    Assert.Equal(AccountManager.InternetConnectionStrategy.NoConnection, AccountManager.Instance.ConnectionStrategy);
+    Assert.True(ErrorController.ErrorMenu().ErrorIsNoConnection);
+    AccountManager.Instance.GetUserData();
+    EngineLoop.RunFrames(2);
+    Assert.Equal(ConnectionManager.eConnection.True, ConnectionManager.Instance.IsConnected);
+    Assert.Equal(AccountManager.InternetConnectionStrategy.Connected, AccountManager.Instance.ConnectionStrategy);
+    Assert.False(ErrorController.Instance.HasAnError);
     Assert.Empty(AccountScene.Exceptions);
   }
 }

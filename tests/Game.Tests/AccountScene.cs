@@ -140,12 +140,6 @@ public static class AccountScene
     return calls;
   }
 
-  // What is typed into an input field.
-  public static void Type(TmProTextInputHelper input, string text)
-  {
-    input.OnFieldChanged(text);
-  }
-
   // The game started again on the same device: a fresh engine and game, the same persistent-data
   // folder (the saved preferences, device id and server state), the Loading scene run until the
   // game moves on (at most the frames given). extra runs once the Loading scene has loaded.
@@ -155,14 +149,13 @@ public static class AccountScene
     TestEngine.Fresh();
     Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
     EngineLoop.Reset();
-    PlayFab.PlayFabServer.Reset();
+    PlayFabServer.Reset();
     LoadingScene.Register();
     SceneManager.LoadScene(SceneList.Scenes.Loading.ToString());
     EngineLoop.RunFrame();
     if (extra != null)
       extra();
-    for (int frame = 0; frame < frames && SceneManager.GetActiveScene().name != GameSceneManager.SceneToLoad; frame++)
-      EngineLoop.RunFrame();
+    RunUntil(() => SceneManager.GetActiveScene().name == GameSceneManager.SceneToLoad, frames);
     EngineLoop.RunFrames(60);
   }
 }

@@ -62,10 +62,10 @@ public class FriendsJobTests
     cells[1].AddFriendPressed();
     EngineLoop.RunFrames(2);
     AddFriendMenuManager add = MenuManager.Instance.GetCurrentMenu().GetComponent<AddFriendMenuManager>();
-    AccountScene.Type(add.inputName, "cy");
+    add.inputName.OnFieldChanged("cy");
     add.AddButtonPressed();
     EngineLoop.RunFrames(5);
-    AccountScene.Type(add.inputName, "nobody");
+    add.inputName.OnFieldChanged("nobody");
     add.AddButtonPressed();
     EngineLoop.RunFrames(5);
 
