@@ -59,8 +59,10 @@ public class AccountJobTests
     Assert.Contains(id, PlayFabServer.SharedGroups["AnnLee1_FriendRequests"].Members);
     Assert.Equal("AnnLee1", Assert.Single(saved)["UniqueUsername"]);
     Assert.Equal(player.Password, saved[0]["UniquePassword"]);
-    Assert.True(RewardsController.Instance.HasRewards);
+    Assert.NotNull(RewardsController.RewardsMenu().GetComponentInChildren<RewardScript>());
+    Assert.Null(MenuManager.Instance.GetCurrentPopup());
     Assert.False(MenuManager.Instance.IsShowingPleaseWait);
+    Assert.Empty(AccountScene.Exceptions);
   }
 
   // Another player of the title who registered an email and password earlier.
@@ -94,6 +96,7 @@ public class AccountJobTests
     Assert.Equal("bea@example.com", menu.userEmail.text);
     Assert.True(menu.RegisteredObject.activeSelf);
     Assert.True(RewardsController.Instance.HasRewards);
+    Assert.Empty(AccountScene.Exceptions);
   }
 
   [Fact]
@@ -115,6 +118,7 @@ public class AccountJobTests
     Assert.Equal("Ann", PlayFabServer.FindPlayer(id).UserData[AccountData.kUserDisplayNameKey].Value);
     Assert.Equal(".Ann1", menu.userAccountCode.text);
     Assert.True(RewardsController.Instance.HasRewards);
+    Assert.Empty(AccountScene.Exceptions);
   }
 
   [Fact]
@@ -158,6 +162,7 @@ public class AccountJobTests
     Assert.True(ErrorController.Instance.HasAnError);
     Assert.Contains("InvalidEmailOrPassword", ErrorController.ErrorMenu().GetComponentInChildren<ErrorMenu>().BodyText.text);
     Assert.True(errors >= 3, "retried every 1.5 s: " + errors);
+    Assert.Empty(AccountScene.Exceptions);
   }
 
   static CatalogItem Item(string id, string itemClass, string name, uint gems, string customData)
