@@ -19,6 +19,8 @@ public static class TestEngine
 
   public static string Fresh()
   {
+    // The last test's objects end first, while the singletons they reach on the way out still stand.
+    EngineLoop.Reset();
     RestoreGameStatics();
     string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     Directory.CreateDirectory(folder);
