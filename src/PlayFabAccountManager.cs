@@ -941,8 +941,6 @@ public class PlayFabAccountManager : MonoBehaviour
             }
             else 
             {
-                ErrorController.Instance.ProcessPlayfabError(error);
-
                 if (resultAction != null)
                 {
                     resultAction(false);

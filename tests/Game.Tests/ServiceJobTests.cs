@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using PlayFab;
+using PlayFab.ClientModels;
+using PlayFab.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The Landing scene's parts that the service and shop jobs reach, wired as their prefabs would be:
+// every picture, text, button and curved name a blank placeholder.
+static class ServiceScene
+{
+  // Logs a new player in as TestEngine.StartLoggedIn does, after setUp has seeded the server and
+  // the platform (a signed-in account, title data, catalog).
+  public static void LogIn(Action setUp)
+  {
+    TestEngine.Fresh();
+    setUp();
+    LoadingScene.Register();
+    SceneManager.LoadScene(SceneList.Scenes.Loading.ToString());
+    for (int frame = 0; frame < 600 && SceneManager.GetActiveScene().name == SceneList.Scenes.Loading.ToString(); frame++)
+      EngineLoop.RunFrame();
+    EngineLoop.RunFrames(120);
+  }
+
+  // A component on a new object (or prefab) whose unset UI fields get blank placeholder children.
+  public static T Ui<T>(string name, Transform parent = null, Action<T> wire = null, bool prefab = false) where T : Component
+  {
+    GameObject go = prefab ? EngineLoop.NewPrefab(name) : new GameObject(name);
+    if (!prefab)
+      go.SetActive(false);
+    if (parent != null)
+      go.transform.SetParent(parent, false);
+    T component = go.AddComponent<T>();
+    if (wire != null)
+      wire(component);
+    for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
+      foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+      {
+        Type kind = field.FieldType;
+        bool placeholder = kind == typeof(GameObject) || kind == typeof(CellMenuName)
+          || (typeof(Component).IsAssignableFrom(kind) && kind.Assembly == typeof(GameObject).Assembly);
+        if (!placeholder || field.GetValue(component) as UnityEngine.Object != null)
+          continue;
+        GameObject child = new GameObject(field.Name);
+        child.transform.SetParent(go.transform, false);
+        field.SetValue(component, kind == typeof(GameObject) ? child : (object)child.AddComponent(kind));
+      }
+    if (!prefab)
+      go.SetActive(true);
+    return component;
+  }
+
+  // Menu manager, curved-name pool, sound, touch, images, the main menu's controller, and the
+  // "SceneConnector" with the error menus and the reward cards.
+  public static GameObjectSceneConnector Build()
+  {
+    Ui<EventSystem>("EventSystem");
+    Ui<MenuNameManager>("MenuNameManager");
+    Ui<SoundManager>("SoundManager");
+    Ui<SimpleTouchHandler>("SimpleTouchHandler");
+    Ui<ImageContainerManager>("ImageContainerManager");
+    Ui<MainMenuController>("MainMenuController");
+    Ui<MenuManager>("MenuManager", null, m => m.PleaseWaitPrefab = EngineLoop.NewPrefab("PleaseWait"));
+    GameObject error = Ui<ErrorMenu>("ErrorMenu", null, null, true).gameObject;
+    return Ui<GameObjectSceneConnector>("SceneConnector", null, c =>
+    {
+      c.ErrorMenuController = Ui<ErrorMenuController>("Errors", c.transform,
+        e => e.PromptPrefab = e.SimpleErrorPrefab = e.SupportErrorPrefab = e.CriticalErrorPrefab = e.NoConnectionPrefab = error);
+      c.RewardsMenu = Ui<RewardsMenu>("Rewards", c.transform, r =>
+      {
+        r.GemsRewardPrefab = Ui<GemsRewardScript>("Gems", null, null, true).gameObject;
+        r.KeysRewardPrefab = Ui<KeysRewardScript>("Keys", null, null, true).gameObject;
+        r.SubsRewardPrefab = Ui<SubscriptionRewardScript>("Subs", null, null, true).gameObject;
+        r.BoostsRewardPrefab = Ui<BoostRewardScript>("Boosts", null, null, true).gameObject;
+        r.StarburstPrefab = Ui<StarburstRewardScript>("Starburst", null, s => s.gameObject.AddComponent<Animator>(), true).gameObject;
+      });
+    });
+  }
+
+  // A catalog entry as the title's catalog holds it: prices (real money as "RM"), bundled
+  // currency, one use, custom data.
+  public static void Sell(string id, string itemClass, string currency, uint price, string bundled = null, uint amount = 0, string customData = "{}")
+  {
+    PlayFabServer.Catalog.Add(new CatalogItem
+    {
+      ItemId = id, ItemClass = itemClass, DisplayName = id, CustomData = customData,
+      VirtualCurrencyPrices = new Dictionary<string, uint> { { currency, price } },
+      Bundle = bundled == null ? null : new CatalogItemBundleInfo { BundledVirtualCurrencies = new Dictionary<string, uint> { { bundled, amount } } },
+      Consumable = new CatalogItemConsumableInfo { UsageCount = 1 }
+    });
+  }
+
+  // The arguments a cloud-script function gets, answered with the given object.
+  public static List<object> Script(string name, Func<object> answer = null)
+  {
+    List<object> calls = new List<object>();
+    PlayFabServer.SetCloudScript(name, call =>
+    {
+      calls.Add(call.FunctionArgument);
+      return answer == null ? new JsonObject() : answer();
+    });
+    return calls;
+  }
+
+  public static int Currency(string code)
+  {
+    return PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId).Currency.GetValueOrDefault(code);
+  }
+
+  // The error popups the game has raised, newest last.
+  public static List<string> Errors(GameObjectSceneConnector connector)
+  {
+    List<string> texts = new List<string>();
+    foreach (ErrorMenu menu in connector.ErrorMenuController.GetComponentsInChildren<ErrorMenu>())
+      texts.Add(menu.BodyText.text);
+    return texts;
+  }
+}
+
+public class ServiceJobTests
+{
+  [Fact]
+  public void GemsForRealMoneyAreUnpaidAndAPaidReceiptIsRefused()
+  {
+    ServiceScene.LogIn(() => ServiceScene.Sell("currency_pack_001", "currency_pack", "RM", 99, "GM", 100, "{\"Bonus\":\"0\",\"SaleItem\":\"false\"}"));
+    GameObjectSceneConnector scene = ServiceScene.Build();
+    List<object> saved = ServiceScene.Script("SavePurchaseData");
+    GemDetailsMenuManager details = ServiceScene.Ui<GemDetailsMenuManager>("GemDetails");
+    details.UpdateFields(GemData.Instance.GetGemShopDataAtIndex(0), null);
+    EngineLoop.RunFrames(2);
+
+    details.PurchaseGems();
+    Assert.True(MenuManager.Instance.IsShowingPleaseWait);
+    EngineLoop.RunFrames(10);
+    Assert.False(MenuManager.Instance.IsShowingPleaseWait);
+    Assert.Empty(saved);
+    Assert.Empty(ServiceScene.Errors(scene));
+
+    UnityPurchasing.TestPays = true;
+    details.PurchaseGems();
+    EngineLoop.RunFrames(20);
+    Assert.False(MenuManager.Instance.IsShowingPleaseWait);
+    string record = (string)((JsonObject)Assert.Single(saved))["AppArgs"];
+    Assert.Contains("\"result\":false", record);
+    Assert.Contains("InvalidReceipt", record);
+    Assert.Equal(new[] { "*[STORE_RECEIPT_ERROR]" }, ServiceScene.Errors(scene));
+    scene.GetComponentInChildren<ErrorMenu>().ButtonPressed();
+    EngineLoop.RunFrames(2);
+    Assert.Empty(ServiceScene.Errors(scene));
+    Assert.Equal(0, ServiceScene.Currency("GM"));
+    Assert.Equal(0, GemData.Instance.Gems);
+  }
+}
