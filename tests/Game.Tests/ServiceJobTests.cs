@@ -122,6 +122,23 @@ static class ServiceScene
       texts.Add(menu.BodyText.text);
     return texts;
   }
+
+  // What the game wrote to the console (the analytics stand-in logs each event there) while run ran.
+  public static string Log(Action run)
+  {
+    TextWriter console = Console.Out;
+    StringWriter log = new StringWriter();
+    Console.SetOut(log);
+    try
+    {
+      run();
+    }
+    finally
+    {
+      Console.SetOut(console);
+    }
+    return log.ToString();
+  }
 }
 
 public class ServiceJobTests
@@ -156,5 +173,70 @@ public class ServiceJobTests
     Assert.Empty(ServiceScene.Errors(scene));
     Assert.Equal(0, ServiceScene.Currency("GM"));
     Assert.Equal(0, GemData.Instance.Gems);
+  }
+
+  [Fact]
+  public void AnAdForGemsTakesTheNoAdPathThenAFinishedAdClaimsTheReward()
+  {
+    TestEngine.StartLoggedIn();
+    GameObjectSceneConnector scene = ServiceScene.Build();
+    List<object> claims = ServiceScene.Script("ClaimAdvertisingReward", () =>
+    {
+      PlayFabServer.AddCurrency(PlayFabServer.CurrentPlayerId, "GM", 10);
+      return new { VCGReward = new { VirtualCurrency = "GM", BalanceChange = 10, Balance = 10, BoostMultiplier = 1 } };
+    });
+    PostGameMenuManager menu = ServiceScene.Ui<PostGameMenuManager>("PostGameMenu");
+    EngineLoop.RunFrames(2);
+    Assert.False(menu.ViewAdButton.gameObject.activeSelf);
+
+    string log = ServiceScene.Log(() =>
+    {
+      menu.EarnGemsPressed();
+      EngineLoop.RunFrames(5);
+    });
+    Assert.Contains("\"actionParam\":\"NotReady\"", log);
+    Assert.Empty(claims);
+
+    UnityEngine.Advertisements.Advertisement.TestResult = UnityEngine.Advertisements.ShowResult.Finished;
+    EngineLoop.RunFrame();
+    Assert.True(menu.ViewAdButton.gameObject.activeSelf);
+    log = ServiceScene.Log(() =>
+    {
+      menu.EarnGemsPressed();
+      EngineLoop.RunFrames(20);
+    });
+    Assert.Equal("\"Gems\"", ((JsonObject)Assert.Single(claims))["AppArgs"]);
+    Assert.Contains("\"actionParam\":\"Complete\"", log);
+    Assert.Equal(10, ServiceScene.Currency("GM"));
+    Assert.Equal(10, GemData.Instance.Gems);
+    Assert.Equal("x10", scene.RewardsMenu.GetComponentInChildren<GemsRewardScript>().CountText.text);
+    Assert.False(MenuManager.Instance.IsShowingPleaseWait);
+  }
+
+  [Fact]
+  public void AGoogleSignInIsLinkedToTheAccountAfterTheDeviceLogin()
+  {
+    ServiceScene.LogIn(() => Social.TestSignIn("google-player", "google-id-token"));
+
+    PlayFabServer.PlayerRecord player = PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId);
+    Assert.Equal(SocialController.eLoginState.LoggedIn, SocialManager.Instance.LoginState);
+    Assert.Equal(SystemInfo.deviceUniqueIdentifier, player.AndroidDeviceId);
+    Assert.Equal("google-id-token", player.GoogleId);
+    Assert.Equal("Google", LocalUserData.Instance.GetSocial());
+  }
+
+  [Fact]
+  public void StartingAHeroGameRecordsItsAnalyticsEvent()
+  {
+    TestEngine.StartLoggedIn();
+    GameSceneManager.SceneToLoad = SceneList.Scenes.Landing.ToString();
+    LandingScreen landing = ServiceScene.Ui<LandingScreen>("LandingScreen");
+    Assert.NotEmpty(HeroData.Instance.CurrentHeroName);
+
+    string log = ServiceScene.Log(landing.OnClickGame);
+
+    Assert.Contains("DDNA event missionStarted", log);
+    Assert.Contains("\"playerHero\":\"" + HeroData.Instance.CurrentHeroName + "\"", log);
+    Assert.Equal("BuilderGame", GameSceneManager.SceneToLoad);
   }
 }
