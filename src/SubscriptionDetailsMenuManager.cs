@@ -127,10 +127,10 @@ public class SubscriptionDetailsMenuManager : MenuScreen
         };
         if (itemData.costGems > 0)
         {
-            // Not enough gems raises the error but leaves waitingPurchase set, so this path keeps
-            // later taps blocked.
+            // Not enough gems raises the error and ends the purchase, so a later tap can buy.
             if (GemData.Instance.Gems < itemData.costGems)
             {
+                waitingPurchase = false;
                 ErrorController.Instance.RaiseNotEnoughGemsError();
             }
             else
