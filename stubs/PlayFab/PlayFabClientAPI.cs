@@ -328,13 +328,13 @@ namespace PlayFab
             });
         }
 
-        // Receipts are never valid here: no store is behind this stand-in.
+        // Receipts are never valid here: no store is behind this stand-in (a test may choose the refusal).
         public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
             Answer<ValidateGooglePlayPurchaseResult>(request, resultCallback, errorCallback, customData, () =>
             {
                 Server.Session();
-                throw Refuse(PlayFabErrorCode.InvalidReceipt, "Invalid receipt");
+                throw Refuse(Server.ReceiptRefusal, "Receipt refused: " + Server.ReceiptRefusal);
             });
         }
 

@@ -66,12 +66,16 @@ namespace PlayFab
         static Dictionary<string, Func<CloudScriptCall, object>> cloudScripts = new Dictionary<string, Func<CloudScriptCall, object>>();
         static PlayerRecord session;
 
+        // Test hook: the error a receipt validation is refused with (back to InvalidReceipt on Reset).
+        public static PlayFabErrorCode ReceiptRefusal = PlayFabErrorCode.InvalidReceipt;
+
         // Forgets everything in memory and the client's session, then reads the title data file and the
         // saved state of the current persistent-data folder again (a fresh folder gives an empty server).
         public static void Reset()
         {
             cloudScripts.Clear();
             session = null;
+            ReceiptRefusal = PlayFabErrorCode.InvalidReceipt;
             title = TitleDataFile.Read(Environment.GetEnvironmentVariable("PLAYFAB_TITLE_DATA"));
             string folder = DataFolder();
             statePath = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, "playfab-server.json");

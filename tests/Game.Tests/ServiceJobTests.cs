@@ -239,4 +239,84 @@ public class ServiceJobTests
     Assert.Contains("\"playerHero\":\"" + HeroData.Instance.CurrentHeroName + "\"", log);
     Assert.Equal("BuilderGame", GameSceneManager.SceneToLoad);
   }
+
+  // Both networks have an ad: a Unity ad is watched to the end (Complete), an AdMob ad is closed
+  // early (Skipped), so the result tells which network showed it.
+  [Fact]
+  public void TheAdStrategyPicksTheNetworkAndExclusiveDropsTheFallback()
+  {
+    TestEngine.StartLoggedIn();
+    UnityEngine.Advertisements.Advertisement.TestResult = UnityEngine.Advertisements.ShowResult.Finished;
+    GoogleMobileAds.Api.RewardBasedVideoAd.TestRewarded = false;
+    AdvertisingController ads = AdvertisingController.Instance;
+    Func<string, int, int, AdvertisingController.AdResult> show = (strategy, adMob, unity) =>
+    {
+      if (strategy == null)
+        PlayFabServer.TitleData.Remove(AdvertisingController.kAdStrategyKey);
+      else
+        PlayFabServer.TitleData[AdvertisingController.kAdStrategyKey] = "{\"Strategy\":\"" + strategy + "\",\"AdMobAds\":" + adMob + ",\"UnityAds\":" + unity + "}";
+      AccountManager.Instance.GetCombinedAccountInfo(new List<AccountManager.eAccountDataPayload> { AccountManager.eAccountDataPayload.TitleData });
+      EngineLoop.RunFrames(3);
+      AdvertisingController.AdResult result = AdvertisingController.AdResult.Waiting;
+      ads.ShowRewardedVideo(r => result = r);
+      EngineLoop.RunFrames(5);
+      return result;
+    };
+
+    Assert.Equal(AdvertisingController.AdResult.Skipped, show("preferred", 2, 1));
+    Assert.Equal(AdvertisingController.AdResult.Complete, show("preferred", 1, 1));
+    Assert.Equal(AdvertisingController.AdResult.Skipped, show("weighted", 1, 0));
+    Assert.Equal(AdvertisingController.AdResult.Complete, show("weighted", 0, 1));
+    Assert.Equal(AdvertisingController.AdResult.Skipped, show(null, 0, 0));
+
+    UnityEngine.Advertisements.Advertisement.TestResult = null;
+    Assert.Equal(AdvertisingController.AdResult.Skipped, show("preferred", 1, 2));
+    Assert.True(ads.RewardedVideoIsReady);
+    Assert.Equal(AdvertisingController.AdResult.NotReady, show("exclusive", 1, 2));
+    Assert.False(ads.RewardedVideoIsReady);
+  }
+
+  // A paid receipt refused with a code the purchase manager maps: the store-receipt popup, or the
+  // critical server popup; "already used" counts as validated. A durable hero the player owns is
+  // not bought again: no validation, no result.
+  [Fact]
+  public void ReceiptRefusalsShowTheirPopupsAndAnOwnedDurableIsNotBoughtAgain()
+  {
+    ServiceScene.LogIn(() =>
+    {
+      ServiceScene.Sell("currency_pack_001", "currency_pack", "RM", 99, "GM", 100, "{}");
+      ServiceScene.Sell("hero_109", "hero_class", "RM", 299);
+    });
+    GameObjectSceneConnector scene = ServiceScene.Build();
+    List<object> saved = ServiceScene.Script("SavePurchaseData");
+    List<bool> results = new List<bool>();
+    PurchaseManager.Instance.purchaseItemResultEvent += (result, info) => results.Add(result);
+    UnityPurchasing.TestPays = true;
+    Func<PlayFabErrorCode, string> buy = refusal =>
+    {
+      PlayFabServer.ReceiptRefusal = refusal;
+      PurchaseManager.Instance.PurchaseItem("currency_pack_001");
+      EngineLoop.RunFrames(15);
+      string shown = string.Join("|", ServiceScene.Errors(scene));
+      if (shown != "")
+        scene.GetComponentInChildren<ErrorMenu>().ButtonPressed();
+      EngineLoop.RunFrames(2);
+      return shown;
+    };
+
+    Assert.Equal("*[STORE_RECEIPT_ERROR]", buy(PlayFabErrorCode.InvalidReceipt));
+    Assert.EndsWith("*[SERVER_ERROR]\n" + (int)PlayFabErrorCode.DownstreamServiceUnavailable, buy(PlayFabErrorCode.DownstreamServiceUnavailable));
+    Assert.Equal("", buy(PlayFabErrorCode.ReceiptAlreadyUsed));
+    Assert.Equal(new[] { false, false, true }, results);
+    Assert.Equal(3, saved.Count);
+
+    PlayFabServer.GrantItem(PlayFabServer.CurrentPlayerId, "hero_109");
+    AccountManager.Instance.GetCurrentInventory();
+    EngineLoop.RunFrames(2);
+    PurchaseManager.Instance.PurchaseItem("hero_109");
+    EngineLoop.RunFrames(15);
+    Assert.Equal(3, results.Count);
+    Assert.Equal(3, saved.Count);
+    Assert.Empty(ServiceScene.Errors(scene));
+  }
 }
