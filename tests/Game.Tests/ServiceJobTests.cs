@@ -2,15 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using GoogleMobileAds.Api;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Json;
-using TMPro;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
+using AdResult = AdvertisingController.AdResult;
 
 // The Landing scene's parts that the service and shop jobs reach, wired as their prefabs would be:
 // every picture, text, button and curved name a blank placeholder.
@@ -197,7 +199,7 @@ public class ServiceJobTests
     Assert.Contains("\"actionParam\":\"NotReady\"", log);
     Assert.Empty(claims);
 
-    UnityEngine.Advertisements.Advertisement.TestResult = UnityEngine.Advertisements.ShowResult.Finished;
+    Advertisement.TestResult = ShowResult.Finished;
     EngineLoop.RunFrame();
     Assert.True(menu.ViewAdButton.gameObject.activeSelf);
     log = ServiceScene.Log(() =>
@@ -246,10 +248,10 @@ public class ServiceJobTests
   public void TheAdStrategyPicksTheNetworkAndExclusiveDropsTheFallback()
   {
     TestEngine.StartLoggedIn();
-    UnityEngine.Advertisements.Advertisement.TestResult = UnityEngine.Advertisements.ShowResult.Finished;
-    GoogleMobileAds.Api.RewardBasedVideoAd.TestRewarded = false;
+    Advertisement.TestResult = ShowResult.Finished;
+    RewardBasedVideoAd.TestRewarded = false;
     AdvertisingController ads = AdvertisingController.Instance;
-    Func<string, int, int, AdvertisingController.AdResult> show = (strategy, adMob, unity) =>
+    Func<string, int, int, AdResult> show = (strategy, adMob, unity) =>
     {
       if (strategy == null)
         PlayFabServer.TitleData.Remove(AdvertisingController.kAdStrategyKey);
@@ -257,22 +259,22 @@ public class ServiceJobTests
         PlayFabServer.TitleData[AdvertisingController.kAdStrategyKey] = "{\"Strategy\":\"" + strategy + "\",\"AdMobAds\":" + adMob + ",\"UnityAds\":" + unity + "}";
       AccountManager.Instance.GetCombinedAccountInfo(new List<AccountManager.eAccountDataPayload> { AccountManager.eAccountDataPayload.TitleData });
       EngineLoop.RunFrames(3);
-      AdvertisingController.AdResult result = AdvertisingController.AdResult.Waiting;
+      AdResult result = AdResult.Waiting;
       ads.ShowRewardedVideo(r => result = r);
       EngineLoop.RunFrames(5);
       return result;
     };
 
-    Assert.Equal(AdvertisingController.AdResult.Skipped, show("preferred", 2, 1));
-    Assert.Equal(AdvertisingController.AdResult.Complete, show("preferred", 1, 1));
-    Assert.Equal(AdvertisingController.AdResult.Skipped, show("weighted", 1, 0));
-    Assert.Equal(AdvertisingController.AdResult.Complete, show("weighted", 0, 1));
-    Assert.Equal(AdvertisingController.AdResult.Skipped, show(null, 0, 0));
+    Assert.Equal(AdResult.Skipped, show("preferred", 2, 1));
+    Assert.Equal(AdResult.Complete, show("preferred", 1, 1));
+    Assert.Equal(AdResult.Skipped, show("weighted", 1, 0));
+    Assert.Equal(AdResult.Complete, show("weighted", 0, 1));
+    Assert.Equal(AdResult.Skipped, show(null, 0, 0));
 
-    UnityEngine.Advertisements.Advertisement.TestResult = null;
-    Assert.Equal(AdvertisingController.AdResult.Skipped, show("preferred", 1, 2));
+    Advertisement.TestResult = null;
+    Assert.Equal(AdResult.Skipped, show("preferred", 1, 2));
     Assert.True(ads.RewardedVideoIsReady);
-    Assert.Equal(AdvertisingController.AdResult.NotReady, show("exclusive", 1, 2));
+    Assert.Equal(AdResult.NotReady, show("exclusive", 1, 2));
     Assert.False(ads.RewardedVideoIsReady);
   }
 
