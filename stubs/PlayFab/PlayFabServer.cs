@@ -70,6 +70,9 @@ namespace PlayFab
         // ServiceUnavailable (as with no connection).
         public static bool Unavailable;
 
+        // Test hook: the error a receipt validation is refused with (back to InvalidReceipt on Reset).
+        public static PlayFabErrorCode ReceiptRefusal = PlayFabErrorCode.InvalidReceipt;
+
         // Forgets everything in memory and the client's session, then reads the title data file and the
         // saved state of the current persistent-data folder again (a fresh folder gives an empty server).
         public static void Reset()
@@ -77,6 +80,7 @@ namespace PlayFab
             cloudScripts.Clear();
             session = null;
             Unavailable = false;
+            ReceiptRefusal = PlayFabErrorCode.InvalidReceipt;
             title = TitleDataFile.Read(Environment.GetEnvironmentVariable("PLAYFAB_TITLE_DATA"));
             string folder = DataFolder();
             statePath = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, "playfab-server.json");
