@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using MonsterType = MonsterPieceScript.BaseType;
+using PieceType = BoardPiece.BaseType;
 
 // The "BuilderGame" (puzzle) scene as the editor would hold it: its singletons with the inspector
 // values their scripts read, blank placeholder prefabs for the pieces, effects and overlays, and the
@@ -21,12 +23,16 @@ public static class BuilderGameScene
     get
     {
       if (effect == null)
+      {
         effect = Prefab("Effect", typeof(ParticleSystem), typeof(ParticleEffectsHelpers), typeof(ColorHeroParticles), typeof(Animator));
+        effect.GetComponent<ParticleEffectsHelpers>().DestroyAutoTimer = 0.5f;
+      }
       return effect;
     }
   }
 
-  // Registers the scene and goes there as the game does (through the Loading scene).
+  // Registers the scene and goes there as the game does (through the Loading scene). A returning
+  // player's game opens with a one-page story: a tap (Input Mouse0) turns it.
   public static void Load()
   {
     SceneManager.SetSceneContent(SceneList.Scenes.BuilderGame.ToString(), Build);
@@ -57,7 +63,8 @@ public static class BuilderGameScene
     Obj<TowerPairController>();
     Obj<BoardTreasureCreator>();
     Obj<ScrollEffectsController>();
-    Obj<EffectsController>(e => e.gameObject.AddComponent<ParticleEffectContainer>());
+    Obj<EffectsController>(e => e.gameObject.AddComponent<ParticleEffectContainer>().PrefabList =
+      new[] { "BigChoppa", "UrbanUnguent" }.Select(n => new EffectAsset { Name = n, EffectPrefab = fx }).ToArray());
     Obj<SwipeSoundManager>();
     Obj<HeroGameResourceManager>(h => Sub<HeroAssetManager>(h).HeroAssetList = Enum.GetNames(typeof(HeroData.GameHeroes)).Select(HeroAsset).ToArray());
     Obj<KingdomGameResourceManager>(k =>
@@ -68,7 +75,17 @@ public static class BuilderGameScene
       foreach (GameDefines.GameWorlds world in Enum.GetValues(typeof(GameDefines.GameWorlds)))
         k.Kingdoms.Add(new KingdomResource { GameWorld = world, WorldScene = KingdomScene(world), Music = new[] { new AudioClip() } });
     });
-    Obj<StoryController>();
+    Obj<Camera>(c => c.gameObject.tag = "MainCamera");
+    // The story texts start before the story controller hides them.
+    TextRevealScript text = Obj<TextRevealScript>(t => t.gameObject.AddComponent<TMPro.TextMeshPro>());
+    TextRevealScript heroicText = Obj<TextRevealScript>(t => t.gameObject.AddComponent<TMPro.TextMeshPro>());
+    Obj<StoryController>(s =>
+    {
+      s.TextObject = text.gameObject;
+      s.HeroicTextObject = heroicText.gameObject;
+      s.SepiaImage = Sub<SpriteRenderer>(s).gameObject.AddComponent<_2dxFX_Sepia>();
+      s.FireImage = Sub<SpriteRenderer>(s).gameObject.AddComponent<_2dxFX_Fire>();
+    });
     Obj<HeroAbilityController>();
     Obj<BoardSpellController>(s => s.SpellList = Spells.Select(n => new BoardSpellItem { Name = n, SpellPrefab = Prefab(n, typeof(BoardAction)) }).ToList());
     Obj<PowerLootController>(p =>
@@ -82,23 +99,20 @@ public static class BuilderGameScene
     Obj<GamePlayerNotifications>();
     Obj<GameBoardOverlayController>(o =>
     {
-      o.SettingsPrefab = Prefab("Settings", typeof(Animator), typeof(SimpleMenuAnimator), typeof(GameSettingsMenuController));
-      o.SpellTitlePrefab = Prefab("SpellTitle", typeof(SpellTitleController));
-      o.SpellActivateHelperPrefab = Prefab("SpellHelper", typeof(BoardSpellHelper));
-      Wire(o.SettingsPrefab.GetComponent<GameSettingsMenuController>());
-      o.SettingsPrefab.GetComponent<GameSettingsMenuController>().MenuAnimator = o.SettingsPrefab.GetComponent<SimpleMenuAnimator>();
-      Wire(o.SpellTitlePrefab.GetComponent<SpellTitleController>());
-      Wire(o.SpellActivateHelperPrefab.GetComponent<BoardSpellHelper>());
+      o.SettingsPrefab = Wired<GameSettingsMenuController>("Settings").gameObject;
+      o.SpellTitlePrefab = Wired<SpellTitleController>("SpellTitle").gameObject;
+      o.SpellActivateHelperPrefab = Wired<BoardSpellHelper>("SpellHelper").gameObject;
     });
     Obj<UIController>();
     Obj<StrengthParticleController>(s => s.EffectPrefab = Prefab("Strength", typeof(MoveToTargetVelocity)));
     Obj<StrengthBarController>();
-    Obj<ComboController>(c => Wire((c.ComboPrefab = Prefab("Combo", typeof(ComboPresentation))).GetComponent<ComboPresentation>()));
+    Obj<ComboController>(c => c.ComboPrefab = Wired<ComboPresentation>("Combo").gameObject);
     Obj<DragonHealthScript>(d => d.HeartList = Enumerable.Range(0, 4).Select(i => Sub<SpriteRenderer>(d)).ToList());
     Obj<PlayerBonusAwardController>();
     Obj<GameDebugController>(d => d.NoGameNotifications = true);
     Obj<ImageShareController>();
     Obj<MenuNameManager>();
+    Obj<CelIndicatorController>(c => c.LootActivatePrefab = Wired<LootActivateController>("LootActivate").gameObject);
     Obj<ImageContainerManager>();
     Obj<EndSequenceController>(e => e.EndGamePrefab = EndGamePrefab());
     Obj<GameObjectSceneConnector>().gameObject.name = "SceneConnector";
@@ -111,11 +125,10 @@ public static class BuilderGameScene
   // The overlay shown at the end of a game: the presentation, the server call and the rewards menu.
   static GameObject EndGamePrefab()
   {
-    GameObject end = Prefab("EndGame", typeof(Animator), typeof(GameOverServerData), typeof(EndGameBoardPieceControl), typeof(EndAnimationController));
+    GameObject end = Prefab("EndGame", typeof(Animator), typeof(EndAnimationController));
     EndGamePresentation presentation = end.AddComponent<EndGamePresentation>();
-    presentation.ServerResultData = end.GetComponent<GameOverServerData>();
-    presentation.EndGamePieceControl = end.GetComponent<EndGameBoardPieceControl>();
     presentation.AnimationController = end.GetComponent<EndAnimationController>();
+    presentation.ServerResultData = end.AddComponent<GameOverServerData>();
     GameRewardsMenu rewards = end.AddComponent<GameRewardsMenu>();
     rewards.ServerResultData = presentation.ServerResultData;
     Wire(presentation);
@@ -128,62 +141,64 @@ public static class BuilderGameScene
 
   static void PieceContainers(PieceTypeController controller)
   {
-    MonsterTypeContainer monsters = Container<MonsterTypeContainer>(controller, BoardPiece.BaseType.Monster, null);
-    foreach (MonsterPieceScript.BaseType kind in Enum.GetValues(typeof(MonsterPieceScript.BaseType)))
+    MonsterTypeContainer monsters = Container<MonsterTypeContainer>(controller, PieceType.Monster, null);
+    foreach (MonsterType kind in Enum.GetValues(typeof(MonsterType)))
     {
-      GameObject monster = Piece(kind.ToString(), BoardPiece.BaseType.Monster, typeof(MonsterPieceScript));
+      GameObject monster = Piece(kind.ToString(), PieceType.Monster, typeof(MonsterPieceScript));
       MonsterPieceScript script = monster.GetComponent<MonsterPieceScript>();
       script.MonsterType = kind;
       script.ResetMonsterLevel();
       script.DeathParticle = fx;
-      if (kind == MonsterPieceScript.BaseType.Dragon)
+      if (kind == MonsterType.Dragon)
       {
         script.HitCount = 3;
         monster.AddComponent<DragonHelperScript>();
       }
-      typeof(MonsterTypeContainer).GetField(kind == MonsterPieceScript.BaseType.Monster ? "PiecePrefab" : kind + "Prefab").SetValue(monsters, monster);
+      typeof(MonsterTypeContainer).GetField(kind == MonsterType.Monster ? "PiecePrefab" : kind + "Prefab").SetValue(monsters, monster);
     }
-    GameObject tower = Piece("Tower", BoardPiece.BaseType.Dungeon, typeof(TowerPieceScript));
+    GameObject tower = Piece("Tower", PieceType.Dungeon, typeof(TowerPieceScript));
     tower.GetComponent<TowerPieceScript>().FlagObject = Sub(tower);
     tower.GetComponent<TowerPieceScript>().IceRenderer = Sub(tower).AddComponent<SpriteRenderer>();
-    GameObject village = Piece("Village", BoardPiece.BaseType.Village, typeof(VillagePieceScript));
+    GameObject village = Piece("Village", PieceType.Village, typeof(VillagePieceScript));
     village.GetComponent<VillagePieceScript>().FlagObject = Sub(village);
-    GameObject chest = Piece("Chest", BoardPiece.BaseType.Treasure, typeof(TreasurePieceScript));
+    GameObject chest = Piece("Chest", PieceType.Treasure, typeof(TreasurePieceScript));
     chest.GetComponent<TreasurePieceScript>().ShadowRenderer = Sub(chest).AddComponent<SpriteRenderer>();
-    GameObject scroll = Piece("Scroll", BoardPiece.BaseType.Scroll, typeof(ScrollPieceScript));
+    GameObject scroll = Piece("Scroll", PieceType.Scroll, typeof(ScrollPieceScript));
     scroll.GetComponent<ScrollPieceScript>().ShadowRenderer = Sub(scroll).AddComponent<SpriteRenderer>();
-    MiscPieceTypeContainer misc = Container<MiscPieceTypeContainer>(controller, BoardPiece.BaseType.Misc, null);
-    misc.BonePilePrefab = Piece("BonePile", BoardPiece.BaseType.Misc, typeof(MiscPieceScript));
-    misc.ScorchedPilePrefab = Piece("ScorchedPile", BoardPiece.BaseType.Misc, typeof(MiscPieceScript));
+    MiscPieceTypeContainer misc = Container<MiscPieceTypeContainer>(controller, PieceType.Misc, null);
+    misc.BonePilePrefab = Piece("BonePile", PieceType.Misc, typeof(MiscPieceScript));
+    misc.ScorchedPilePrefab = Piece("ScorchedPile", PieceType.Misc, typeof(MiscPieceScript));
     misc.ScorchedPilePrefab.GetComponent<MiscPieceScript>().MiscType = MiscPieceScript.BaseType.ScorchedPile;
     controller.PieceContainer = new PieceTypeContainer[]
     {
-      Container<RockPieceTypeContainer>(controller, BoardPiece.BaseType.Rock, Piece("Rock", BoardPiece.BaseType.Rock, typeof(RockPieceScript))),
-      Container<TreePieceTypeContainer>(controller, BoardPiece.BaseType.Tree, Piece("Tree", BoardPiece.BaseType.Tree, typeof(TreePieceScript))),
+      Container<RockPieceTypeContainer>(controller, PieceType.Rock, Piece("Rock", PieceType.Rock, typeof(RockPieceScript))),
+      Container<TreePieceTypeContainer>(controller, PieceType.Tree, Piece("Tree", PieceType.Tree, typeof(TreePieceScript))),
       monsters,
-      Container<HeroTypeContainer>(controller, BoardPiece.BaseType.Hero, null),
-      Container<DungeonTypeContainer>(controller, BoardPiece.BaseType.Dungeon, tower, c => c.DungeonTenPrefab = tower),
-      Container<VillageTypeContainer>(controller, BoardPiece.BaseType.Village, village),
-      Container<TreasureTypeContainer>(controller, BoardPiece.BaseType.Treasure, null, c => c.ChestPiecePrefab = chest),
-      Container<ScrollTypeContainer>(controller, BoardPiece.BaseType.Scroll, scroll),
+      Container<HeroTypeContainer>(controller, PieceType.Hero, null),
+      Container<DungeonTypeContainer>(controller, PieceType.Dungeon, tower, c => c.DungeonTenPrefab = tower),
+      Container<VillageTypeContainer>(controller, PieceType.Village, village),
+      Container<TreasureTypeContainer>(controller, PieceType.Treasure, null, c => c.ChestPiecePrefab = chest),
+      Container<ScrollTypeContainer>(controller, PieceType.Scroll, scroll),
       misc,
     };
   }
 
-  static T Container<T>(Component parent, BoardPiece.BaseType type, GameObject piece, Action<T> setup = null) where T : PieceTypeContainer
+  // Rocks and trees merge to one level above the higher piece (their art runs to level 5).
+  static T Container<T>(Component parent, PieceType type, GameObject piece, Action<T> setup = null) where T : PieceTypeContainer
   {
     GameObject go = Sub(parent);
     go.AddComponent<ObjectPool>();
     T container = go.AddComponent<T>();
     container.Type = type;
     container.PiecePrefab = piece;
+    container.IncrementOnMatch = type == PieceType.Rock || type == PieceType.Tree;
     if (setup != null)
       setup(container);
     return container;
   }
 
   // A board piece prefab: blank sprite and animator, the piece and its type's script.
-  static GameObject Piece(string name, BoardPiece.BaseType type, params Type[] scripts)
+  static GameObject Piece(string name, PieceType type, params Type[] scripts)
   {
     GameObject prefab = Prefab(name, typeof(SpriteRenderer), typeof(Animator), typeof(BoardPiece));
     BoardPiece piece = prefab.GetComponent<BoardPiece>();
@@ -230,7 +245,7 @@ public static class BuilderGameScene
     {
       string name = hero;
       SceneManager.SetSceneContent(name + "Story", () => new GameObject(name + "Story", typeof(HeroStorySceneData))
-        .GetComponent<HeroStorySceneData>().HeroStoryPrefab = Prefab("Story", typeof(HeroStoryScript)));
+        .GetComponent<HeroStorySceneData>().HeroStoryPrefab = StoryPrefab());
       SceneManager.SetSceneContent(name + "Hero", () => HeroScene(name));
     }
     foreach (GameDefines.GameWorlds world in Enum.GetValues(typeof(GameDefines.GameWorlds)))
@@ -242,12 +257,22 @@ public static class BuilderGameScene
       });
   }
 
+  // A story of one page, shown before a returning player's game; a tap turns the page.
+  static GameObject StoryPrefab()
+  {
+    GameObject story = Prefab("Story", typeof(HeroStoryScript));
+    GameObject picture = Sub(story);
+    picture.AddComponent<SpriteRenderer>();
+    story.GetComponent<HeroStoryScript>().Story.Add(new HeroParagraph { paragraph = "[STORY]", graphic = picture });
+    return story;
+  }
+
   static void HeroScene(string hero)
   {
     HeroSceneData data = new GameObject(hero + "Hero", typeof(HeroSceneData)).GetComponent<HeroSceneData>();
     data.HeroName = hero;
     data.StartQuestSound = new AudioClip();
-    GameObject piece = Piece(hero, BoardPiece.BaseType.Hero, typeof(HeroPieceScript));
+    GameObject piece = Piece(hero, PieceType.Hero, typeof(HeroPieceScript));
     piece.GetComponent<HeroPieceScript>().MoveParticle = fx;
     data.HeroGameAssetPrefab = Prefab(hero + "Asset", typeof(HeroGameAsset));
     HeroGameAsset asset = data.HeroGameAssetPrefab.GetComponent<HeroGameAsset>();
@@ -282,6 +307,14 @@ public static class BuilderGameScene
     return prefab;
   }
 
+  // A prefab holding the component, its references filled with blank parts.
+  internal static T Wired<T>(string name, params Type[] components) where T : Component
+  {
+    T component = Prefab(name, components).AddComponent<T>();
+    Wire(component);
+    return component;
+  }
+
   static GameObject Sub(Component parent)
   {
     return Sub(parent.gameObject);
@@ -301,7 +334,7 @@ public static class BuilderGameScene
 
   // Fills the references an editor scene would have set and that are still empty: a prefab field
   // gets the blank effect prefab, an object or component field a child holding it (filled alike).
-  internal static void Wire(Component component, int depth = 0)
+  static void Wire(Component component, int depth = 0)
   {
     for (Type t = component.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
       foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using PlayFab;
-using PlayFab.CloudScriptModels;
 using PlayFab.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using MonsterType = MonsterPieceScript.BaseType;
+using PieceType = BoardPiece.BaseType;
 
 // Jobs of the puzzle scene (BuilderGame): playing a game, its end and its rewards, quitting it.
 public class PuzzleJobTests
@@ -69,7 +69,16 @@ public class PuzzleJobTests
           At(x, y).JustDie();
   }
 
-  static int Count(BoardPiece.BaseType type)
+  // Trees and rocks alternate over every free cell, so no two neighbours can combine.
+  internal static void FillWithoutMoves()
+  {
+    for (int y = 0; y < 5; y++)
+      for (int x = 0; x < 5; x++)
+        if (At(x, y) == null)
+          PuzzleGameBoard.Instance.AddPieceTypeWithLevelAt((x + y) % 2 == 0 ? PieceType.Tree : PieceType.Rock, 1, x, y);
+  }
+
+  static int Count(PieceType type)
   {
     return PuzzleGameBoard.Instance.CountAllCellsOfType(type);
   }
@@ -81,32 +90,32 @@ public class PuzzleJobTests
     PuzzleGameBoard board = PuzzleGameBoard.Instance;
     GameStatsManager stats = GameStatsManager.Instance;
     Assert.Equal("Ivee", At(2, 2).GetComponent<HeroPieceScript>().HeroName);
-    Assert.InRange(Count(BoardPiece.BaseType.Rock) + Count(BoardPiece.BaseType.Tree), 3, 6);
+    Assert.InRange(Count(PieceType.Rock) + Count(PieceType.Tree), 3, 6);
 
     ClearBoard();
-    board.AddPieceTypeWithLevelAt(BoardPiece.BaseType.Tree, 1, 1, 0);
-    board.AddPieceTypeWithLevelAt(BoardPiece.BaseType.Tree, 1, 3, 0);
-    board.AddPieceTypeWithLevelAt(BoardPiece.BaseType.Rock, 1, 1, 4);
-    board.AddPieceTypeWithLevelAt(BoardPiece.BaseType.Rock, 1, 4, 4);
+    board.AddPieceTypeWithLevelAt(PieceType.Tree, 1, 1, 0);
+    board.AddPieceTypeWithLevelAt(PieceType.Tree, 1, 3, 0);
+    board.AddPieceTypeWithLevelAt(PieceType.Rock, 1, 1, 4);
+    board.AddPieceTypeWithLevelAt(PieceType.Rock, 1, 4, 4);
     Swipe(KeyCode.A);
-    Assert.True(At(0, 0).IsEqual(BoardPiece.BaseType.Tree, 2));
-    Assert.True(At(0, 4).IsEqual(BoardPiece.BaseType.Rock, 2));
+    Assert.True(At(0, 0).IsEqual(PieceType.Tree, 2));
+    Assert.True(At(0, 4).IsEqual(PieceType.Rock, 2));
     Assert.True(PieceHelpers.IsHero(At(0, 2)));
     Assert.Equal(21, board.GetBoardFreeCount());
     Assert.Equal(1, stats.GameSwipeCount);
 
     // The next kill fills the hero's strength; the monster carries a scroll as its slay bonus.
-    board.AddMonster(MonsterPieceScript.BaseType.Monster, 1, 2);
+    board.AddMonster(MonsterType.Monster, 1, 2);
     At(1, 2).GetComponent<MonsterPieceScript>().SlayBonus = MonsterPieceScript.SlayBonusType.Scroll;
     stats.StrengthSlayCounter.Value = stats.StrengthSlayMax.Value - 1;
     Swipe(KeyCode.RightArrow);
     Assert.True(PieceHelpers.IsHero(At(4, 2)));
-    Assert.Equal(0, Count(BoardPiece.BaseType.Monster));
+    Assert.Equal(0, Count(PieceType.Monster));
     Assert.Equal(1, stats.MonstersM1Slayed.Value);
     Assert.Equal(10, stats.ScoreTotal.Value);
     Assert.Equal(2, stats.HeroStrength.Value);
-    Assert.Equal(0, Count(BoardPiece.BaseType.Rock));
-    Assert.Equal(BoardPiece.BaseType.Scroll, At(0, 2).Type);
+    Assert.Equal(0, Count(PieceType.Rock));
+    Assert.Equal(PieceType.Scroll, At(0, 2).Type);
 
     Swipe(KeyCode.LeftArrow, "SpellActive");
     Assert.True(PieceHelpers.IsHero(At(0, 2)));
@@ -135,27 +144,21 @@ public class PuzzleJobTests
     });
     ClearBoard();
     PuzzleGameBoard board = PuzzleGameBoard.Instance;
-    board.AddMonster(MonsterPieceScript.BaseType.Monster, 1, 2);
+    board.AddMonster(MonsterType.Monster, 1, 2);
     Swipe(KeyCode.A);
 
-    // Trees and rocks alternate over the rest of the board, so no swipe can change it.
-    for (int y = 0; y < 5; y++)
-      for (int x = 0; x < 5; x++)
-        if (At(x, y) == null)
-          board.AddPieceTypeWithLevelAt((x + y) % 2 == 0 ? BoardPiece.BaseType.Tree : BoardPiece.BaseType.Rock, 1, x, y);
-    Input.SetKey(KeyCode.D, true);
-    EngineLoop.RunFrame();
-    Input.SetKey(KeyCode.D, false);
+    FillWithoutMoves();
+    HeroData.Instance.HeroBonus = 10;
+    Swipe(KeyCode.D, "EndSequence");
     RunUntil(() => GameRewardsMenu.Instance != null && GameRewardsMenu.Instance.CurrentStateName == "WaitEnd");
 
-    Assert.Equal("EndSequence", State);
     Assert.Empty(PuzzleGameBoard.Instance.MovesAvailable);
     Assert.Equal(1, LocalUserData.Instance.GetGameLoadCount());
     Assert.Equal("Ivee", sent.heroNameUsed);
     Assert.Equal(1, sent.baseMonstersKilled);
     Assert.Equal(1, sent.gameSwipes);
     Assert.Equal(10, sent.gameScore);
-    Assert.Equal(GameStatsManager.Instance.FinalGameScore.Value, sent.finalScore);
+    Assert.Equal(11, sent.finalScore);
     GameRewardsMenu rewards = GameRewardsMenu.Instance;
     Assert.Equal("x5", rewards.GemsText.text);
     Assert.Equal("x2", rewards.TokensText.text);
@@ -185,11 +188,9 @@ public class PuzzleJobTests
     new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(SoundManager), typeof(MenuNameManager), typeof(SimpleTouchHandler));
     RewardsMenu rewardsMenu = new GameObject("SceneConnector", typeof(GameObjectSceneConnector)).GetComponent<GameObjectSceneConnector>().RewardsMenu
       = new GameObject("RewardsMenu", typeof(RewardsMenu)).GetComponent<RewardsMenu>();
-    rewardsMenu.GemsRewardPrefab = BuilderGameScene.Prefab("GemsReward", typeof(GemsRewardScript), typeof(BackButtonAction));
+    rewardsMenu.GemsRewardPrefab = BuilderGameScene.Wired<GemsRewardScript>("GemsReward").gameObject;
     rewardsMenu.StarburstPrefab = BuilderGameScene.Prefab("Starburst", typeof(StarburstRewardScript), typeof(Animator));
-    BuilderGameScene.Wire(rewardsMenu.GemsRewardPrefab.GetComponent<GemsRewardScript>());
-    GameObject postGame = BuilderGameScene.Prefab("PostGameMenu", typeof(Animator), typeof(PostGameMenuManager));
-    BuilderGameScene.Wire(postGame.GetComponent<PostGameMenuManager>());
+    GameObject postGame = BuilderGameScene.Wired<PostGameMenuManager>("PostGameMenu", typeof(Animator)).gameObject;
     GameObject managerObject = new GameObject("MenuManager");
     managerObject.SetActive(false);
     MenuManager manager = managerObject.AddComponent<MenuManager>();
