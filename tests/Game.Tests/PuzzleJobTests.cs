@@ -148,7 +148,7 @@ public class PuzzleJobTests
     Swipe(KeyCode.A);
 
     FillWithoutMoves();
-    HeroData.Instance.HeroBonus = 10;
+    HeroData.Instance.HeroBonus = 10; // the score bonus of the heroes owned, in percent
     Swipe(KeyCode.D, "EndSequence");
     RunUntil(() => GameRewardsMenu.Instance != null && GameRewardsMenu.Instance.CurrentStateName == "WaitEnd");
 
