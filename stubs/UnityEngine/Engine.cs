@@ -221,7 +221,7 @@ namespace UnityEngine
     internal static void Frame()
     {
       foreach (MonoBehaviour mb in Behaviours())
-        if (!mb.started && mb.isActiveAndEnabled)
+        if (!mb.started && mb.isActiveAndEnabled && !DueToEnd(mb))
         {
           mb.started = true;
           IEnumerator routine = Messages.Invoke(mb, "Start", null) as IEnumerator;
@@ -244,6 +244,12 @@ namespace UnityEngine
           if (!entry.Key.destroyed)
             DestroyNow(entry.Key);
         }
+    }
+
+    // A component destroyed this frame (say, in its Awake) never starts.
+    static bool DueToEnd(Component c)
+    {
+      return doomed.Exists(e => e.Value <= Time.time && (ReferenceEquals(e.Key, c) || ReferenceEquals(e.Key, c.gameObject)));
     }
 
     internal static void Reset()
