@@ -66,7 +66,6 @@ public class LocalUserData : IGameData
             return;
         }
 
-        dataChanged = false;
         // The same key is passed through GetString with the server prefix when loading, so the
         // stored slot differs per server title.
         string key2 = AccountManager.Instance.GetServerUniqueKey(kGamePrefs);
@@ -80,6 +79,7 @@ public class LocalUserData : IGameData
         {
             KeyChainBinding.SetKeyChainData(key2, data2);
         }
+        dataChanged = false;
     }
 
     /// <summary>

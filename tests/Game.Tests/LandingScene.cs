@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using PlayFab;
+using PlayFab.Json;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+// The "Landing" scene (the menus) as the editor would hold it: its scene objects, the menu list of
+// the menu manager and the menu prefabs, all blank placeholders for their art. A test logs a new
+// player in (TestEngine.StartLoggedIn), builds the scene and presses the game's own handlers.
+// Other menu prefabs: add them to Menus (name → prefab) before Build, made with Prefab<T>.
+public static class LandingScene
+{
+  public const string Name = "Landing";
+
+  // The menu manager's menuList; the entries are given to the scene when it is built.
+  public static List<MenuEntry> Menus = new List<MenuEntry>();
+
+  public static MenuManager MenuManager { get { return MenuManager.Instance; } }
+
+  public static void Register()
+  {
+    SceneManager.SetSceneContent(Name, Build);
+  }
+
+  // Logs a new player in; seed (given the player's id) may then change the server, whose data the
+  // game loads again as at the start; then builds the scene and opens the main menu.
+  public static MainMenuScreen Load(Action<string> seed = null)
+  {
+    TestEngine.StartLoggedIn();
+    if (seed != null)
+    {
+      seed(PlayFabServer.CurrentPlayerId);
+      Reload();
+    }
+    Menus = StandardMenus();
+    Register();
+    GameController.Instance.MenuNameToOpen = "MainMenu";
+    Build();
+    EngineLoop.RunFrames(3);
+    return MenuManager.GetCurrentMenu().GetComponent<MainMenuScreen>();
+  }
+
+  // Loads the player's data, the catalog and the news again through the game's own loaders.
+  public static void Reload()
+  {
+    bool done = false;
+    AccountManager.Instance.GetCombinedAccountInfo(new List<AccountManager.eAccountDataPayload>
+    {
+      AccountManager.eAccountDataPayload.TitleData, AccountManager.eAccountDataPayload.UserData,
+      AccountManager.eAccountDataPayload.UserReadOnlyData, AccountManager.eAccountDataPayload.UserInventory,
+      AccountManager.eAccountDataPayload.UserVirtualCurrency
+    }, result => done = true);
+    PlayFabAccountManager.Instance.GetLatestCatalog();
+    AccountManager.Instance.GetTitleNewsData();
+    RunUntil(() => done);
+    EngineLoop.RunFrames(2);
+  }
+
+  // The game's own arguments of a cloud-script call (sent as JSON inside the call's AppArgs).
+  public static Dictionary<string, object> AppArgs(PlayFab.CloudScriptModels.CloudScriptCall call)
+  {
+    return JsonWrapper.DeserializeObject<Dictionary<string, object>>((string)((JsonObject)call.FunctionArgument)["AppArgs"]);
+  }
+
+  public static void RunUntil(Func<bool> condition, int maxFrames = 600)
+  {
+    for (int i = 0; i < maxFrames && !condition(); i++)
+      EngineLoop.RunFrame();
+  }
+
+  // Runs frames until the open popup holds a T and has started, and returns it (null if none comes).
+  public static T Popup<T>(int maxFrames = 600) where T : Component
+  {
+    Func<T> open = () => MenuManager.GetCurrentPopup() == null ? null : MenuManager.GetCurrentPopup().GetComponent<T>();
+    RunUntil(() => open() != null, maxFrames);
+    EngineLoop.RunFrame();
+    return open();
+  }
+
+  // Waits for the rewards menu, then taps its back button through every card; returns the taps.
+  public static int TapRewards()
+  {
+    RunUntil(() => MenuManager.IsShowingRewards);
+    int taps = 0;
+    for (; RewardsController.Instance.HasRewards && taps < 20; taps++)
+    {
+      EngineLoop.RunFrames(2);
+      RewardsController.RewardsMenu().BackPressed();
+    }
+    return taps;
+  }
+
+  public static void Build()
+  {
+    Scene<EventSystem>("EventSystem");
+    Scene<SoundManager>("SoundManager");
+    Scene<SimpleTouchHandler>("SimpleTouchHandler");
+    Scene<BackActionStackManager>("BackActionStackManager");
+    Scene<MenuNameManager>("MenuNameManager", m => m.menuNames = new List<OneMenuName>());
+    Scene<ImageContainerManager>("ImageContainerManager");
+    Scene<LandingScreen>("LandingScreen");
+    MenuManager manager = Scene<MenuManager>("MenuManager", m =>
+    {
+      m.MainCanvas = Child(m, "MainCanvas").AddComponent<Canvas>();
+      m.MainCameraObject = Child(m, "MainCamera");
+      m.menuList = new List<MenuEntry>(Menus);
+    });
+    Scene<MainMenuController>("MainMenuController", m => m.MenuManager = manager);
+    Scene<GameObjectSceneConnector>("SceneConnector", c =>
+    {
+      c.RewardsMenu = Child(manager.MainCanvas, "RewardsMenu").AddComponent<RewardsMenu>();
+      c.RewardsMenu.gameObject.SetActive(false);
+      RewardsMenu rewards = c.RewardsMenu;
+      rewards.StarburstPrefab = Prefab<StarburstRewardScript>("Starburst");
+      rewards.GemsRewardPrefab = Card<GemsRewardScript>("GemsReward");
+      rewards.KeysRewardPrefab = Card<KeysRewardScript>("KeysReward");
+      rewards.HeroRewardPrefab = Card<HeroRewardScript>("HeroReward");
+      rewards.SpellRewardPrefab = Card<SpellRewardScript>("SpellReward");
+      rewards.SubsRewardPrefab = Card<SubscriptionRewardScript>("SubsReward");
+      rewards.BoostsRewardPrefab = Card<BoostRewardScript>("BoostsReward");
+      rewards.SuccessPrefab = Card<RewardScript>("SuccessReward");
+      rewards.LootRewardPrefab = Card<LootRewardScript>("LootReward");
+      c.ErrorMenuController = Child(manager.MainCanvas, "ErrorMenu").AddComponent<ErrorMenuController>();
+      foreach (FieldInfo field in typeof(ErrorMenuController).GetFields())
+        if (field.FieldType == typeof(GameObject))
+          field.SetValue(c.ErrorMenuController, Prefab<ErrorMenu>(field.Name));
+      Fill(c.RewardsMenu);
+    });
+  }
+
+  // The menus of the menu list and the popups the main menu opens.
+  static List<MenuEntry> StandardMenus()
+  {
+    GameObject main = Prefab<MainMenuScreen>("MainMenuScreen", screen =>
+    {
+      screen.HeroSelectionController = HeroSelection(screen);
+      screen.MainOverlay = screen.gameObject.AddComponent<MainMenuOverlayController>();
+      screen.MainOverlay.mainMenu = screen;
+      screen.gameObject.AddComponent<FriendsNotificationController>();
+      screen.HeroDetailsPrefab = Prefab<HeroDetailsMenuManager>("HeroDetails");
+      Overlay(screen.MainOverlay);
+    });
+    return new List<MenuEntry>
+    {
+      new MenuEntry { Name = "SplashMenu", Prefab = Prefab<SplashMenu>("SplashMenu", s => s.NextMenuPrefab = main) },
+      new MenuEntry { Name = "MainMenu", Prefab = main },
+    };
+  }
+
+  static MainHeroSelectionController HeroSelection(MainMenuScreen screen)
+  {
+    MainHeroSelectionController heroes = screen.gameObject.AddComponent<MainHeroSelectionController>();
+    heroes.HeroEntries = new List<MainHeroSelectionItem>();
+    for (int i = 0; i < 5; i++)
+    {
+      MainHeroSelectionItem item = Child(screen, "Hero" + i).AddComponent<MainHeroSelectionItem>();
+      item.transform.localPosition = new Vector3(100f * i, 0f, 0f);
+      item.SelectionController = heroes;
+      heroes.HeroEntries.Add(item);
+    }
+    heroes.HeroPurchasePrefab = Prefab<HeroRMDetailsMenu>("HeroRMDetails");
+    return heroes;
+  }
+
+  static void Overlay(MainMenuOverlayController overlay)
+  {
+    overlay.DailyLoginPrefab = Prefab<DailyLoginPopup>("DailyLoginPopup", popup =>
+    {
+      popup.RewardList = new List<DailyLoginRewardEntry>();
+      for (int day = 1; day <= 7; day++)
+        popup.RewardList.Add(Child(popup, "Day" + day, typeof(Animator)).AddComponent<DailyLoginRewardEntry>());
+    });
+    overlay.NewVersionPrefab = Prefab<NewVersionPopup>("NewVersionPopup");
+    overlay.SubscriptionPrefab = Prefab<SubscriptionPopup>("SubscriptionPopup");
+    overlay.NewsPrefab = Prefab<NewsPopupManager>("NewsPopup");
+    overlay.SpecialOfferPrefab = Prefab<SpecialOfferMenu>("SpecialOfferMenu");
+    overlay.RateAppPrefab = Prefab<RateThisAppRequest>("RateAppPopup");
+    overlay.MenuHelpPrefab = Prefab<PlayerHelpMenu>("PlayerHelpMenu", help =>
+    {
+      help.HelpEntries = new List<PlayerHelpEntry>();
+      foreach (string hint in new[] { "GemShop", "Registration", "Quests", "Loot", "ScrollsHelp" })
+        help.HelpEntries.Add(new PlayerHelpEntry { Name = hint, Heading = "[" + hint + "]", Body = "[" + hint + "]", ImageObject = Child(help, hint) });
+    });
+  }
+
+  // A scene object, made inactive so that its Awake sees the values setup gives it.
+  public static T Scene<T>(string name, Action<T> setup = null) where T : Component
+  {
+    GameObject go = new GameObject(name);
+    go.SetActive(false);
+    T component = go.AddComponent<T>();
+    if (setup != null)
+      setup(component);
+    Fill(component);
+    go.SetActive(true);
+    return component;
+  }
+
+  // A prefab whose root holds an Animator (menus are driven through it) and the component; setup
+  // sets the references a test needs, and the rest get blank placeholders (Fill).
+  public static GameObject Prefab<T>(string name, Action<T> setup = null) where T : Component
+  {
+    GameObject prefab = EngineLoop.NewPrefab(name);
+    prefab.AddComponent<Animator>();
+    T component = prefab.AddComponent<T>();
+    if (setup != null)
+      setup(component);
+    foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
+      Fill(c);
+    return prefab;
+  }
+
+  // A reward card: its script and the back-button hook it registers with.
+  static GameObject Card<T>(string name) where T : Component
+  {
+    return Prefab<T>(name, card => card.gameObject.AddComponent<BackButtonAction>());
+  }
+
+  public static GameObject Child(Component parent, string name, params Type[] components)
+  {
+    GameObject child = new GameObject(name);
+    child.transform.SetParent(parent.transform, false);
+    foreach (Type type in components)
+      child.AddComponent(type);
+    return child;
+  }
+
+  // Fills the empty inspector references of a game component as its prefab would hold them: a
+  // blank prefab for each "...Prefab" object, a child object for any other object, and a child
+  // holding the component for component references (game components filled in turn). Scene-wide
+  // managers (types with a static Instance) are not part of a prefab and are left alone.
+  static void Fill(Component component, int depth = 0)
+  {
+    if (depth > 3 || component.GetType().Assembly != typeof(GameController).Assembly)
+      return;
+    foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+    {
+      Type type = field.FieldType;
+      if (field.GetValue(component) as UnityEngine.Object != null || field.IsDefined(typeof(HideInInspector)))
+        continue;
+      if (type == typeof(GameObject))
+        field.SetValue(component, field.Name.EndsWith("Prefab") ? EngineLoop.NewPrefab(field.Name) : Child(component, field.Name));
+      else if (typeof(Component).IsAssignableFrom(type) && type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static) == null)
+      {
+        Component child = type == typeof(Transform) || type == typeof(RectTransform)
+          ? Child(component, field.Name).transform : Child(component, field.Name).AddComponent(type);
+        field.SetValue(component, child);
+        Fill(child, depth + 1);
+      }
+    }
+  }
+}
