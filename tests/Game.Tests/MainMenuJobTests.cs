@@ -79,5 +79,148 @@ public class MainMenuJobTests
     Assert.Equal(15, record.Currency["GM"]);
     Assert.Equal(15, GemData.Instance.Gems);
     Assert.Equal(3, AccountUserData.Instance.dailyLoginStreak);
+    Assert.False(UserNotificationData.Instance.GetEntry("GemShopNotify"));
+  }
+
+  static string Level(int level)
+  {
+    return "{\"CurrentXP\": 0, \"Level\": " + level + ", \"Bonus\": 0, \"PreviousXP\": 0, \"NextXP\": 100}";
+  }
+
+  // A newer version is asked for at most once a day, the rating at most every 96 hours after a
+  // "later", and only from level 5 on; hints already shown are not shown again.
+  [Fact]
+  public void VersionAndRatePopupsWaitTheirHoursAndRatingNeedsLevelFive()
+  {
+    PlayerDataGameTimestamps stamps = null;
+    MainMenuScreen main = LandingScene.Load(player =>
+    {
+      stamps = PlayerDataGameTimestamps.Instance;
+      PlayFabServer.SetReadOnlyData(player, "PlayerHeroData", Level(5));
+      PlayFabServer.FindPlayer(player).UserData["GameNotifications"] = new UserDataRecord { Value = "{\"Data\": [" +
+        "{\"Name\": \"GemShopNotify\", \"Done\": true}, {\"Name\": \"RegistrationNotify\", \"Done\": true}, " +
+        "{\"Name\": \"LootNotify\", \"Done\": true}, {\"Name\": \"ScrollsNotify\", \"Done\": true}]}" };
+      PlayFabServer.TitleData["VersionData"] = "{\"android\": {\"latestId\": \"1.0.1\", \"lastCriticalId\": \"1.0.0\"}}";
+      stamps.SetTimestamp("VersionPopupRequest", DateTime.Now.AddHours(-23));
+      stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-95));
+    });
+    MainMenuOverlayController overlay = main.MainOverlay;
+    LandingScene.RunUntil(() => overlay.IsComplete);
+    Assert.Null(LandingScene.MenuManager.GetCurrentPopup());
+
+    stamps.SetTimestamp("VersionPopupRequest", DateTime.Now.AddHours(-25));
+    stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-97));
+    overlay.BeginCheck();
+    LandingScene.Popup<NewVersionPopup>().BackPressed();
+    Assert.True(stamps.GetTimestamp("VersionPopupRequest") > DateTime.Now.AddMinutes(-1));
+    LandingScene.Popup<RateThisAppRequest>().BackPressed();
+    LandingScene.RunUntil(() => overlay.IsComplete);
+    Assert.True(stamps.GetTimestamp("RateTheAppRequest") > DateTime.Now.AddMinutes(-1));
+
+    PlayFabServer.SetReadOnlyData(PlayFabServer.CurrentPlayerId, "PlayerHeroData", Level(4));
+    LandingScene.Reload();
+    stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-97));
+    overlay.BeginCheck();
+    LandingScene.RunUntil(() => overlay.IsComplete);
+    Assert.Null(LandingScene.MenuManager.GetCurrentPopup());
+  }
+
+  static CatalogItem Hero(string id, string name, int order, string currency, uint price)
+  {
+    return new CatalogItem
+    {
+      ItemId = id, ItemClass = "hero_class", DisplayName = name,
+      VirtualCurrencyPrices = new Dictionary<string, uint> { [currency] = price },
+      CustomData = "{\"HERO_BONUS\": \"" + order * 5 + "\", \"LEVEL_UNLOCK\": \"0\", \"ORDER\": \"" + order + "\", \"LOCAL_NAME\": \"[" + name + "]\"}"
+    };
+  }
+
+  // Ivee (free), Blayde (owned), Sparklez (real money); 100 gems so that no hint covers the menu.
+  static MainMenuScreen HeroMenu()
+  {
+    return LandingScene.Load(player =>
+    {
+      PlayFabServer.Catalog.Add(Hero("hero_01", "Ivee", 1, "GM", 0));
+      PlayFabServer.Catalog.Add(Hero("hero_02", "Blayde", 2, "GM", 200));
+      PlayFabServer.Catalog.Add(Hero("hero_109", "Sparklez", 3, "RM", 299));
+      PlayFabServer.GrantItem(player, "hero_02");
+      PlayFabServer.AddCurrency(player, "GM", 100);
+    });
+  }
+
+  static void Tap(MainMenuScreen main, int entryId)
+  {
+    MainHeroSelectionItem item = main.HeroSelectionController.HeroEntries.Find(e => e.EntryId == entryId);
+    item.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
+    EngineLoop.RunFrames(40);
+  }
+
+  [Fact]
+  public void SelectedHeroShowsItsDetailsAndPlaysIt()
+  {
+    MainMenuScreen main = HeroMenu();
+    Assert.True(main.HasFocus);
+    Tap(main, 1);
+
+    main.HeroInfoPressed();
+    HeroDetailsMenuManager details = LandingScene.Popup<HeroDetailsMenuManager>();
+    Assert.Equal("*[Blayde]", details.HeroName.text);
+    Assert.StartsWith("+10% ", details.HeroScoreBonus.text);
+    details.CloseHeroDetails();
+    Assert.True(main.HeroSelectionController.PlayButton.activeSelf);
+
+    main.HeroSelectionController.PlayPressed();
+    Assert.Equal("Blayde", HeroData.Instance.CurrentHeroName);
+    Assert.Equal(GameController.GamePlayType.Normal, GameController.Instance.GameType);
+    Assert.Equal("BuilderGame", GameSceneManager.SceneToLoad);
+    LandingScene.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BuilderGame");
+    EngineLoop.RunFrames(250);
+    Assert.Equal("Blayde", PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId).UserData["currentHeroName"].Value);
+  }
+
+  [Fact]
+  public void RealMoneyHeroUnpaidGrantsNothing()
+  {
+    MainMenuScreen main = HeroMenu();
+    Tap(main, -1);
+    MainHeroSelectionController heroes = main.HeroSelectionController;
+    Assert.True(heroes.PurchaseRMButton.activeSelf);
+    Assert.False(heroes.PlayButton.activeSelf);
+
+    heroes.PurchasePressed();
+    EngineLoop.RunFrames(2);
+    HeroRMDetailsMenu menu = LandingScene.MenuManager.GetCurrentMenu().GetComponent<HeroRMDetailsMenu>();
+    menu.PurchasePressed();
+    EngineLoop.RunFrames(30);
+
+    Assert.Same(menu.gameObject, LandingScene.MenuManager.GetCurrentMenu());
+    Assert.False(LandingScene.MenuManager.IsShowingPleaseWait);
+    Assert.False(RewardsController.Instance.HasRewards);
+    Assert.True(HeroData.Instance.HeroDataWithName("Sparklez").locked);
+    Assert.DoesNotContain(PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId).Inventory, i => i.ItemId == "hero_109");
+  }
+
+  // Heroes numbered above 8 always wait for their unlock level; the others only while the server
+  // keeps LevelLockHeroes in the player's read-only data (a new player has none).
+  [Fact]
+  public void HeroesAboveEightWaitForTheirUnlockLevel()
+  {
+    LandingScene.Load(player =>
+    {
+      PlayFabServer.Catalog.Add(Hero("hero_01", "Ivee", 1, "GM", 0));
+      foreach (string id in new[] { "8", "9" })
+      {
+        CatalogItem hero = Hero(id, "Hero" + id, int.Parse(id), "GM", 100);
+        hero.CustomData = hero.CustomData.Replace("\"LEVEL_UNLOCK\": \"0\"", "\"LEVEL_UNLOCK\": \"5\"");
+        PlayFabServer.Catalog.Add(hero);
+      }
+      PlayFabServer.SetReadOnlyData(player, "PlayerHeroData", Level(2));
+    });
+    Assert.True(HeroData.Instance.HeroDataWithName("Hero8").available);
+    Assert.False(HeroData.Instance.HeroDataWithName("Hero9").available);
+
+    PlayFabServer.SetReadOnlyData(PlayFabServer.CurrentPlayerId, "PlayerHeroData", Level(5));
+    LandingScene.Reload();
+    Assert.True(HeroData.Instance.HeroDataWithName("Hero9").available);
   }
 }
