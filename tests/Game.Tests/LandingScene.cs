@@ -60,9 +60,9 @@ public static class LandingScene
   }
 
   // The game's own arguments of a cloud-script call (sent as JSON inside the call's AppArgs).
-  public static Dictionary<string, object> AppArgs(PlayFab.CloudScriptModels.CloudScriptCall call)
+  public static T AppArgs<T>(PlayFab.CloudScriptModels.CloudScriptCall call)
   {
-    return JsonWrapper.DeserializeObject<Dictionary<string, object>>((string)((JsonObject)call.FunctionArgument)["AppArgs"]);
+    return JsonWrapper.DeserializeObject<T>((string)((JsonObject)call.FunctionArgument)["AppArgs"]);
   }
 
   public static void RunUntil(Func<bool> condition, int maxFrames = 600)
@@ -105,7 +105,8 @@ public static class LandingScene
     MenuManager manager = Scene<MenuManager>("MenuManager", m =>
     {
       m.MainCanvas = Child(m, "MainCanvas").AddComponent<Canvas>();
-      m.MainCameraObject = Child(m, "MainCamera");
+      m.MainCameraObject = Child(m, "MainCamera", typeof(Camera));
+      m.MainCameraObject.tag = "MainCamera";
       m.menuList = new List<MenuEntry>(Menus);
     });
     Scene<MainMenuController>("MainMenuController", m => m.MenuManager = manager);
@@ -205,7 +206,7 @@ public static class LandingScene
   {
     GameObject prefab = EngineLoop.NewPrefab(name);
     prefab.AddComponent<Animator>();
-    T component = prefab.AddComponent<T>();
+    T component = prefab.GetComponent<T>() ?? prefab.AddComponent<T>();
     if (setup != null)
       setup(component);
     foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
@@ -242,7 +243,7 @@ public static class LandingScene
       if (field.GetValue(component) as UnityEngine.Object != null || field.IsDefined(typeof(HideInInspector)))
         continue;
       if (type == typeof(GameObject))
-        field.SetValue(component, field.Name.EndsWith("Prefab") ? EngineLoop.NewPrefab(field.Name) : Child(component, field.Name));
+        field.SetValue(component, field.Name.EndsWith("Prefab") ? Prefab<Animator>(field.Name) : Child(component, field.Name));
       else if (typeof(Component).IsAssignableFrom(type) && type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static) == null)
       {
         Component child = type == typeof(Transform) || type == typeof(RectTransform)

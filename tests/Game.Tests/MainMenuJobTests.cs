@@ -34,7 +34,7 @@ public class MainMenuJobTests
       });
       PlayFabServer.SetCloudScript("NewsRead", call =>
       {
-        newsRead = LandingScene.AppArgs(call);
+        newsRead = LandingScene.AppArgs<Dictionary<string, object>>(call);
         PlayFabServer.AddCurrency(player, "GM", 5);
         return new Dictionary<string, object> { ["VCGReward"] = Reward("GM", 5, 15) };
       });
