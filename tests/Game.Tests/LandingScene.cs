@@ -195,7 +195,7 @@ public static class LandingScene
     T component = go.AddComponent<T>();
     if (setup != null)
       setup(component);
-    Fill(component);
+    FillAll(go);
     go.SetActive(true);
     return component;
   }
@@ -209,8 +209,7 @@ public static class LandingScene
     T component = prefab.GetComponent<T>() ?? prefab.AddComponent<T>();
     if (setup != null)
       setup(component);
-    foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-      Fill(c);
+    FillAll(prefab);
     return prefab;
   }
 
@@ -227,6 +226,12 @@ public static class LandingScene
     foreach (Type type in components)
       child.AddComponent(type);
     return child;
+  }
+
+  static void FillAll(GameObject go)
+  {
+    foreach (Component c in go.GetComponentsInChildren<Component>(true))
+      Fill(c);
   }
 
   // Fills the empty inspector references of a game component as its prefab would hold them: a
