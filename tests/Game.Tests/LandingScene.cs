@@ -9,25 +9,24 @@ using UnityEngine.SceneManagement;
 
 // The "Landing" scene (the menus) as the editor would hold it: its scene objects, the menu list of
 // the menu manager and the menu prefabs, all blank placeholders for their art. A test logs a new
-// player in (TestEngine.StartLoggedIn), builds the scene and presses the game's own handlers.
-// Other menu prefabs: add them to Menus (name → prefab) before Build, made with Prefab<T>.
+// player in (Load), then presses the game's own handlers. Other menus join the menu list as extra
+// entries (name → prefab made with Prefab<T>); Prefab<T> and Scene<T> fill what is not set.
 public static class LandingScene
 {
   public const string Name = "Landing";
 
-  // The menu manager's menuList; the entries are given to the scene when it is built.
-  public static List<MenuEntry> Menus = new List<MenuEntry>();
-
   public static MenuManager MenuManager { get { return MenuManager.Instance; } }
 
-  public static void Register()
+  // A later load of the scene (the game's way back from a puzzle) builds it again.
+  public static void Register(params MenuEntry[] extraMenus)
   {
-    SceneManager.SetSceneContent(Name, Build);
+    SceneManager.SetSceneContent(Name, () => Build(extraMenus));
   }
 
   // Logs a new player in; seed (given the player's id) may then change the server, whose data the
-  // game loads again as at the start; then builds the scene and opens the main menu.
-  public static MainMenuScreen Load(Action<string> seed = null)
+  // game loads again as at the start; then builds the scene, whose menu manager opens the main
+  // menu. (The Loading scene's game controller names no first menu, so it is named here.)
+  public static MainMenuScreen Load(Action<string> seed = null, params MenuEntry[] extraMenus)
   {
     TestEngine.StartLoggedIn();
     if (seed != null)
@@ -35,10 +34,9 @@ public static class LandingScene
       seed(PlayFabServer.CurrentPlayerId);
       Reload();
     }
-    Menus = StandardMenus();
-    Register();
+    Register(extraMenus);
     GameController.Instance.MenuNameToOpen = "MainMenu";
-    Build();
+    Build(extraMenus);
     EngineLoop.RunFrames(3);
     return MenuManager.GetCurrentMenu().GetComponent<MainMenuScreen>();
   }
@@ -93,7 +91,8 @@ public static class LandingScene
     return taps;
   }
 
-  public static void Build()
+  // Builds the scene's objects into the active scene.
+  public static void Build(params MenuEntry[] extraMenus)
   {
     Scene<EventSystem>("EventSystem");
     Scene<SoundManager>("SoundManager");
@@ -107,14 +106,14 @@ public static class LandingScene
       m.MainCanvas = Child(m, "MainCanvas").AddComponent<Canvas>();
       m.MainCameraObject = Child(m, "MainCamera", typeof(Camera));
       m.MainCameraObject.tag = "MainCamera";
-      m.menuList = new List<MenuEntry>(Menus);
+      m.menuList = StandardMenus();
+      m.menuList.AddRange(extraMenus);
     });
     Scene<MainMenuController>("MainMenuController", m => m.MenuManager = manager);
     Scene<GameObjectSceneConnector>("SceneConnector", c =>
     {
-      c.RewardsMenu = Child(manager.MainCanvas, "RewardsMenu").AddComponent<RewardsMenu>();
-      c.RewardsMenu.gameObject.SetActive(false);
-      RewardsMenu rewards = c.RewardsMenu;
+      RewardsMenu rewards = c.RewardsMenu = Child(manager.MainCanvas, "RewardsMenu").AddComponent<RewardsMenu>();
+      rewards.gameObject.SetActive(false);
       rewards.StarburstPrefab = Prefab<StarburstRewardScript>("Starburst");
       rewards.GemsRewardPrefab = Card<GemsRewardScript>("GemsReward");
       rewards.KeysRewardPrefab = Card<KeysRewardScript>("KeysReward");
@@ -128,7 +127,7 @@ public static class LandingScene
       foreach (FieldInfo field in typeof(ErrorMenuController).GetFields())
         if (field.FieldType == typeof(GameObject))
           field.SetValue(c.ErrorMenuController, Prefab<ErrorMenu>(field.Name));
-      Fill(c.RewardsMenu);
+      Fill(rewards);
     });
   }
 
@@ -235,7 +234,8 @@ public static class LandingScene
   }
 
   // Fills the empty inspector references of a game component as its prefab would hold them: a
-  // blank prefab for each "...Prefab" object, a child object for any other object, and a child
+  // blank prefab (with an Animator, as menus have) for each "...Prefab" object, a child object for
+  // any other object, and a child
   // holding the component for component references (game components filled in turn). Scene-wide
   // managers (types with a static Instance) are not part of a prefab and are left alone.
   static void Fill(Component component, int depth = 0)

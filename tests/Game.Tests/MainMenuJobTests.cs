@@ -87,10 +87,37 @@ public class MainMenuJobTests
     return "{\"CurrentXP\": 0, \"Level\": " + level + ", \"Bonus\": 0, \"PreviousXP\": 0, \"NextXP\": 100}";
   }
 
-  // A newer version is asked for at most once a day, the rating at most every 96 hours after a
-  // "later", and only from level 5 on; hints already shown are not shown again.
+  // Runs the startup checks (again, if restart) to Complete, closing each popup with its back or
+  // close button; returns the popups shown.
+  static List<string> Pass(MainMenuOverlayController overlay, bool restart = true)
+  {
+    List<string> shown = new List<string>();
+    if (restart)
+      overlay.BeginCheck();
+    LandingScene.RunUntil(() =>
+    {
+      GameObject popup = LandingScene.MenuManager.GetCurrentPopup();
+      if (popup != null && popup.GetComponent<MenuScreen>().HasFocus)
+      {
+        shown.Add(popup.GetComponent<MenuScreen>().GetType().Name);
+        popup.SendMessage("BackPressed", SendMessageOptions.DontRequireReceiver);
+        popup.SendMessage("ClosePressed", SendMessageOptions.DontRequireReceiver);
+      }
+      return overlay.IsComplete;
+    });
+    Assert.True(overlay.IsComplete);
+    return shown;
+  }
+
+  static string Stamp(double hours)
+  {
+    return "\"" + DateTime.Now.AddHours(hours).ToString("s") + "\"";
+  }
+
+  // The starter offer is shown once and ends its pass; a newer version is asked for at most once a
+  // day, the rating at most every 96 hours after a "later", and only from level 5 on.
   [Fact]
-  public void VersionAndRatePopupsWaitTheirHoursAndRatingNeedsLevelFive()
+  public void StartupPopupsKeepTheirOrderHoursAndLevel()
   {
     PlayerDataGameTimestamps stamps = null;
     MainMenuScreen main = LandingScene.Load(player =>
@@ -101,28 +128,32 @@ public class MainMenuJobTests
         "{\"Name\": \"GemShopNotify\", \"Done\": true}, {\"Name\": \"RegistrationNotify\", \"Done\": true}, " +
         "{\"Name\": \"LootNotify\", \"Done\": true}, {\"Name\": \"ScrollsNotify\", \"Done\": true}]}" };
       PlayFabServer.TitleData["VersionData"] = "{\"android\": {\"latestId\": \"1.0.1\", \"lastCriticalId\": \"1.0.0\"}}";
+      PlayFabServer.Catalog.Add(new CatalogItem { ItemId = "offer_pack_001", ItemClass = "offer_pack", DisplayName = "Offer",
+        CustomData = "{\"Bonus\": \"0\", \"SaleItem\": \"false\"}", VirtualCurrencyPrices = new Dictionary<string, uint> { ["RM"] = 199 },
+        Bundle = new CatalogItemBundleInfo { BundledVirtualCurrencies = new Dictionary<string, uint> { ["GM"] = 500 } } });
+      PlayFabServer.SetReadOnlyData(player, "StarterOfferData", "{\"InitTimestamp\": " + Stamp(-48) + ", \"LoginTimestamp\": "
+        + Stamp(0) + ", \"NextTimestamp\": " + Stamp(-1) + ", \"ExpiryTimestamp\": " + Stamp(24) + ", \"IsActive\": true}");
       stamps.SetTimestamp("VersionPopupRequest", DateTime.Now.AddHours(-23));
-      stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-95));
+      stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-97));
     });
     MainMenuOverlayController overlay = main.MainOverlay;
-    LandingScene.RunUntil(() => overlay.IsComplete);
-    Assert.Null(LandingScene.MenuManager.GetCurrentPopup());
+    Assert.Equal(new[] { "SpecialOfferMenu" }, Pass(overlay, false));
+
+    stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-95));
+    Assert.Empty(Pass(overlay));
 
     stamps.SetTimestamp("VersionPopupRequest", DateTime.Now.AddHours(-25));
     stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-97));
-    overlay.BeginCheck();
-    LandingScene.Popup<NewVersionPopup>().BackPressed();
+    Assert.Equal(new[] { "NewVersionPopup", "RateThisAppRequest" }, Pass(overlay));
     Assert.True(stamps.GetTimestamp("VersionPopupRequest") > DateTime.Now.AddMinutes(-1));
-    LandingScene.Popup<RateThisAppRequest>().BackPressed();
-    LandingScene.RunUntil(() => overlay.IsComplete);
     Assert.True(stamps.GetTimestamp("RateTheAppRequest") > DateTime.Now.AddMinutes(-1));
 
     PlayFabServer.SetReadOnlyData(PlayFabServer.CurrentPlayerId, "PlayerHeroData", Level(4));
-    LandingScene.Reload();
+    bool loaded = false;
+    AccountManager.Instance.GetUserReadOnlyData(result => loaded = result);
+    LandingScene.RunUntil(() => loaded);
     stamps.SetTimestamp("RateTheAppRequest", DateTime.Now.AddHours(-97));
-    overlay.BeginCheck();
-    LandingScene.RunUntil(() => overlay.IsComplete);
-    Assert.Null(LandingScene.MenuManager.GetCurrentPopup());
+    Assert.Empty(Pass(overlay));
   }
 
   static CatalogItem Hero(string id, string name, int order, string currency, uint price)
