@@ -57,6 +57,12 @@ public static class LandingScene
     EngineLoop.RunFrames(2);
   }
 
+  // A cloud script's answer for currency it granted (the server's VirtualCurrencyRewardResult).
+  public static object Granted(string currency, int change, int balance)
+  {
+    return new { VirtualCurrency = currency, BalanceChange = change, Balance = balance, BoostMultiplier = 1 };
+  }
+
   // The game's own arguments of a cloud-script call (sent as JSON inside the call's AppArgs).
   public static T AppArgs<T>(PlayFab.CloudScriptModels.CloudScriptCall call)
   {

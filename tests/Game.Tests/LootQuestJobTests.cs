@@ -8,11 +8,6 @@ using Xunit;
 
 public class LootQuestJobTests
 {
-  static object Reward(string currency, int change, int balance)
-  {
-    return new { VirtualCurrency = currency, BalanceChange = change, Balance = balance, BoostMultiplier = 1 };
-  }
-
   static CatalogItem Loot(string id, uint cost)
   {
     return new CatalogItem { ItemId = id, ItemClass = "loot_class", DisplayName = id, CustomData = "{}",
@@ -93,7 +88,7 @@ public class LootQuestJobTests
     {
       claims.Add(LandingScene.AppArgs<string>(call));
       PlayFabServer.AddCurrency(player, "TK", 10);
-      return new Dictionary<string, object> { ["VCKReward"] = Reward("TK", 10, 10) };
+      return new Dictionary<string, object> { ["VCKReward"] = LandingScene.Granted("TK", 10, 10) };
     }));
 
     menu.EarnKeysPressed();

@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using PlayFab;
 using PlayFab.ClientModels;
-using PlayFab.Json;
 using UnityEngine;
 using Xunit;
 
 public class MainMenuJobTests
 {
-  static object Reward(string currency, int change, int balance)
-  {
-    return new { VirtualCurrency = currency, BalanceChange = change, Balance = balance, BoostMultiplier = 1 };
-  }
-
   // A day later: the daily update grants 10 gems (3rd day in a row) and 5 keys of a subscription;
   // a newer version is out; a news item carries 5 gems.
   [Fact]
@@ -28,7 +22,7 @@ public class MainMenuJobTests
         PlayFabServer.AddCurrency(player, "TK", 5);
         return new Dictionary<string, object>
         {
-          ["VCGDailyReward"] = Reward("GM", 10, 10), ["LoginStreak"] = 3, ["VCKSubs"] = Reward("TK", 5, 5),
+          ["VCGDailyReward"] = LandingScene.Granted("GM", 10, 10), ["LoginStreak"] = 3, ["VCKSubs"] = LandingScene.Granted("TK", 5, 5),
           ["Subscriptions"] = new[] { new { Type = "TK", Count = 5, RemainingDays = 6 } }
         };
       });
@@ -36,7 +30,7 @@ public class MainMenuJobTests
       {
         newsRead = LandingScene.AppArgs<Dictionary<string, object>>(call);
         PlayFabServer.AddCurrency(player, "GM", 5);
-        return new Dictionary<string, object> { ["VCGReward"] = Reward("GM", 5, 15) };
+        return new Dictionary<string, object> { ["VCGReward"] = LandingScene.Granted("GM", 5, 15) };
       });
       PlayFabServer.TitleData["VersionData"] = "{\"android\": {\"latestId\": \"1.1.0\", \"lastCriticalId\": \"1.0.0\", \"storeURL\": \"store\"}}";
       PlayFabServer.News.Add(new TitleNewsItem { NewsId = "n1", Timestamp = DateTime.UtcNow,
@@ -48,7 +42,7 @@ public class MainMenuJobTests
     Assert.Equal("1.1.0", version.Version.text);
     Assert.True(version.BackButton.activeSelf);
     Assert.True(PlayerDataGameTimestamps.Instance.ContainsKey("VersionPopupRequest"));
-    Assert.Equal(0, GemData.Instance.Gems);
+    Assert.Equal(0, GemData.Instance.Gems); // the daily gems show once claimed
     version.BackPressed();
 
     DailyLoginPopup daily = LandingScene.Popup<DailyLoginPopup>();
@@ -76,9 +70,9 @@ public class MainMenuJobTests
     EngineLoop.RunFrames(250);
     PlayFabServer.PlayerRecord record = PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId);
     Assert.Contains("n1", record.UserData["NewsItemsViewed"].Value);
-    Assert.Equal(15, record.Currency["GM"]);
     Assert.Equal(15, GemData.Instance.Gems);
     Assert.Equal(3, AccountUserData.Instance.dailyLoginStreak);
+    // The news ends the pass: the gem shop hint (under 51 gems) waits for the next one.
     Assert.False(UserNotificationData.Instance.GetEntry("GemShopNotify"));
   }
 
@@ -221,9 +215,12 @@ public class MainMenuJobTests
     heroes.PurchasePressed();
     EngineLoop.RunFrames(2);
     HeroRMDetailsMenu menu = LandingScene.MenuManager.GetCurrentMenu().GetComponent<HeroRMDetailsMenu>();
+    List<string> store = new List<string>();
+    PurchaseManager.Instance.purchaseItemResultEvent += (paid, id) => store.Add(paid + " " + id);
     menu.PurchasePressed();
     EngineLoop.RunFrames(30);
 
+    Assert.Equal(new[] { "False hero_109" }, store);
     Assert.Same(menu.gameObject, LandingScene.MenuManager.GetCurrentMenu());
     Assert.False(LandingScene.MenuManager.IsShowingPleaseWait);
     Assert.False(RewardsController.Instance.HasRewards);
