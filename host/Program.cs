@@ -23,7 +23,7 @@ public static class Program
       string scene = SceneManager.GetActiveScene().name;
       if (frame > 0 && scene != SceneList.Scenes.Loading.ToString())
       {
-        Debug.Log("Start: scene " + scene + " loaded after " + frame + " frames");
+        Debug.Log("Start: scene " + scene + " loaded after " + (frame + 1) + " frames");
         EngineLoop.RunFrames(120);
         Debug.Log("Start: player " + PlayFabAccountManager.Instance.playFabId + ", catalog of " + CatalogData.Instance.CurrentCatalog.Count
           + " items, " + FriendsListData.Instance.FriendList.Count + " friends");
