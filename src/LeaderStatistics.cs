@@ -76,8 +76,7 @@ public class LeaderStatistics : IGameData {
 				leaderStat.Id = titleData.Id;
 				leaderStat.ServerStatName = titleData.ServerStat;
 				leaderStat.Type = GetStatType( titleData.Type );
-				// Starting at 0 means the lowest-moves rule in GameDragonSlainMoves needs moves
-				// below 0 to ever update this statistic.
+				// 0 also stands for "no moves yet" in the lowest-moves rule of GameDragonSlainMoves.
 				leaderStat.Amount = 0;
 				leaderStat.LowerTarget = titleData.LowerTarget;
 				leaderStat.SingleGame = titleData.SingleGame;
@@ -156,12 +155,12 @@ public class LeaderStatistics : IGameData {
 	/// When the player completes a dragon in the least amount of moves
 	public void GameDragonSlainMoves(int moves) {
 
-		// Lower is better here: a stat is replaced only when the new move count is strictly below
-		// the stored one.
+		// Lower is better here: a stat is replaced when it has none yet (0) or the new move count
+		// is strictly below the stored one.
 		foreach ( var stat in LeaderStatisticData ) {
 			/// Dragon slain, keep the lowest number of moves
 			if ( stat.Type == StatisticType.DragonSlayMoves &&
-			    stat.Amount > moves ) {
+			    (stat.Amount == 0 || stat.Amount > moves) ) {
 				
 				stat.Amount = moves;
 				
