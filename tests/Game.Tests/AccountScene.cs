@@ -14,15 +14,9 @@ using UnityEngine.SceneManagement;
 public static class AccountScene
 {
   // The exceptions the engine caught and logged since the Landing objects were built.
-  public static readonly List<string> Exceptions = new List<string>();
-
-  static AccountScene()
+  public static List<string> Exceptions
   {
-    Application.logMessageReceived += (text, stack, type) =>
-    {
-      if (type == LogType.Exception)
-        Exceptions.Add(text);
-    };
+    get { return TestEngine.Exceptions; }
   }
 
   // Unity fills a scene object's inspector references; here every unset public reference of the
@@ -122,8 +116,7 @@ public static class AccountScene
   // Runs frames until the condition holds (at most max frames).
   public static void RunUntil(Func<bool> done, int max = 300)
   {
-    for (int frame = 0; frame < max && !done(); frame++)
-      EngineLoop.RunFrame();
+    TestEngine.RunUntil(done, max);
   }
 
   // The game's own arguments of a cloud-script call (CloudscriptObject.AppArgs).

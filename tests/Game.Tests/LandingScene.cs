@@ -71,8 +71,7 @@ public static class LandingScene
 
   public static void RunUntil(Func<bool> condition, int maxFrames = 600)
   {
-    for (int i = 0; i < maxFrames && !condition(); i++)
-      EngineLoop.RunFrame();
+    TestEngine.RunUntil(condition, maxFrames);
   }
 
   // Runs frames until the open popup holds a T and has started, and returns it (null if none comes).

@@ -93,8 +93,7 @@ public class OwnGapRuleTests
 
     // User data goes to the server every 4 seconds of game time.
     Dictionary<string, UserDataRecord> userData = PlayFabServer.FindPlayer(PlayFabServer.CurrentPlayerId).UserData;
-    for (int frame = 0; frame < 300 && !userData["UserAchievements"].Value.Contains("\"Amount\":2"); frame++)
-      EngineLoop.RunFrame();
+    TestEngine.RunUntil(() => userData["UserAchievements"].Value.Contains("\"Amount\":2"), 300);
     Assert.Equal("{\"Data\":[{\"Id\":\"slayer\",\"Amount\":2,\"Completed\":true},{\"Id\":\"dragons\",\"Amount\":1,\"Completed\":true},"
       + "{\"Id\":\"builder\",\"Amount\":1,\"Completed\":false},{\"Id\":\"ivee\",\"Amount\":1,\"Completed\":true},"
       + "{\"Id\":\"quests\",\"Amount\":2,\"Completed\":false},{\"Id\":\"heroes\",\"Amount\":" + HeroData.Instance.HeroesUnlocked.Count + ",\"Completed\":false}]}",

@@ -28,21 +28,16 @@ public class PuzzleJobTests
     return exceptions;
   }
 
+  // The exceptions the game logs from now on.
   internal static List<string> Exceptions()
   {
-    List<string> exceptions = new List<string>();
-    Application.logMessageReceived += (message, stack, type) =>
-    {
-      if (type == LogType.Exception)
-        exceptions.Add(message);
-    };
-    return exceptions;
+    TestEngine.Exceptions.Clear();
+    return TestEngine.Exceptions;
   }
 
   internal static void RunUntil(Func<bool> done, int frames = 1500)
   {
-    for (int i = 0; i < frames && !done(); i++)
-      EngineLoop.RunFrame();
+    TestEngine.RunUntil(done, frames);
     Assert.True(done());
   }
 

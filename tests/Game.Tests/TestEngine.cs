@@ -17,6 +17,18 @@ public static class TestEngine
 {
   static Dictionary<FieldInfo, object> initialStatics;
 
+  // The exceptions the engine caught and logged since a test last cleared this list.
+  public static readonly List<string> Exceptions = new List<string>();
+
+  static TestEngine()
+  {
+    Application.logMessageReceived += (text, stack, type) =>
+    {
+      if (type == LogType.Exception)
+        Exceptions.Add(text);
+    };
+  }
+
   public static string Fresh()
   {
     // The last test's objects end first, while the singletons they reach on the way out still stand.
