@@ -189,7 +189,7 @@ public class RegistrationMenuManager : MenuScreen
             hasCompletedRegistration = true;
             if (result)
             {
-                AnalyticsController.Instance.PlayerRegistered(AccountData.Instance.UserInfo.UniqueUserName,AccountData.Instance.ServerAccount.Email);
+                AnalyticsController.Instance.PlayerRegistered(AccountData.Instance.UserInfo.UniqueUserName,email);
                 // Success!
             }
             else

@@ -46,8 +46,11 @@ public class AccountJobTests
     RegistrationMenuManager menu = AccountScene.Open<RegistrationMenuManager>(true);
     menu.inputEmail.OnFieldChanged("ann@example.com");
 
-    menu.OnConfirmPressed();
-    EngineLoop.RunFrames(30);
+    string log = MiscMenuScene.Console(() =>
+    {
+      menu.OnConfirmPressed();
+      EngineLoop.RunFrames(30);
+    });
 
     PlayFabServer.PlayerRecord player = PlayFabServer.FindPlayer(id);
     Assert.Equal("AnnLee1", player.Username);
@@ -59,6 +62,7 @@ public class AccountJobTests
     Assert.Contains(id, PlayFabServer.SharedGroups["AnnLee1_FriendRequests"].Members);
     Assert.Equal("AnnLee1", Assert.Single(saved)["UniqueUsername"]);
     Assert.Equal(player.Password, saved[0]["UniquePassword"]);
+    Assert.Contains("\"dBitemName\":\"Email\",\"dBitemValue\":\"ann@example.com\"", log);
     Assert.NotNull(RewardsController.RewardsMenu().GetComponentInChildren<RewardScript>());
     Assert.Null(MenuManager.Instance.GetCurrentPopup());
     Assert.False(MenuManager.Instance.IsShowingPleaseWait);
