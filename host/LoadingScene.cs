@@ -27,6 +27,19 @@ public static class LoadingScene
     return component;
   }
 
+  // A blank error menu prefab: ErrorMenu with the heading and texts it fills.
+  static GameObject ErrorMenuPrefab(string name)
+  {
+    GameObject prefab = EngineLoop.NewPrefab(name);
+    ErrorMenu menu = prefab.AddComponent<ErrorMenu>();
+    menu.HeadingCurvedText = new GameObject("Heading").AddComponent<CellMenuName>();
+    menu.BodyText = new GameObject("BodyText").AddComponent<TextMeshProUGUI>();
+    menu.ButtonText = new GameObject("ButtonText").AddComponent<TextMeshProUGUI>();
+    foreach (Component part in new Component[] { menu.HeadingCurvedText, menu.BodyText, menu.ButtonText })
+      part.transform.SetParent(prefab.transform);
+    return prefab;
+  }
+
   static void Build()
   {
     GameObject[] objects =
@@ -78,6 +91,17 @@ public static class LoadingScene
       }).gameObject,
       Add<TimedEventManager>().gameObject,
       Add<GameAssetList>().gameObject,
+      Add<MenuNameManager>(m => m.menuNames = new List<OneMenuName>()).gameObject,
+      Add<GameObjectSceneConnector>(c =>
+      {
+        // The error menus the loading shows when the server can't be reached.
+        c.gameObject.name = "SceneConnector";
+        GameObject menus = new GameObject("ErrorMenus");
+        menus.transform.SetParent(c.transform);
+        c.ErrorMenuController = menus.AddComponent<ErrorMenuController>();
+        c.ErrorMenuController.NoConnectionPrefab = ErrorMenuPrefab("NoConnection");
+        c.ErrorMenuController.SimpleErrorPrefab = ErrorMenuPrefab("SimpleError");
+      }).gameObject,
       Add<LoadingScreen>(m =>
       {
         m.gameObject.AddComponent<SceneLoader>();

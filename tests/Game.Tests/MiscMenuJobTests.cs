@@ -87,15 +87,14 @@ public class MiscMenuJobTests
     PlayFabServer.Unavailable = true;
     LoadingScene.Register();
     SceneManager.LoadScene(SceneList.Scenes.Loading.ToString());
-    EngineLoop.RunFrame();
-    Live<MenuNameManager>("MenuNameManager");
-    Live<GameObjectSceneConnector>("SceneConnector", c => c.ErrorMenuController = ErrorMenus(c.transform));
+    Exceptions.Clear();
     EngineLoop.RunFrames(150);
 
     // Each failed login try also shows the server error itself.
     Assert.Equal(LoadingScreen.LoadingState.NoConnection.ToString(), UnityEngine.Object.FindObjectOfType<LoadingScreen>().CurrentStateName);
     Assert.Equal(new[] { "NoConnection", "SimpleError", "SimpleError" }, ErrorMenusShown());
     Assert.Equal(ConnectionManager.eConnection.False, ConnectionManager.Instance.IsConnected);
+    Assert.Empty(Exceptions);
 
     ErrorController.ErrorMenu().transform.Find("NoConnection(Clone)").GetComponent<ErrorMenu>().ButtonPressed();
     EngineLoop.RunFrames(5);
