@@ -116,11 +116,11 @@ public class AccountData : IGameData
 		Debug.Log( "CalculateVersionInfo" );
 		string versionData = TitleData.Instance.GetValueAsString( kVersionDataKey, string.Empty );
 		// Version data is a JSON map from platform key to AppInfoObject; a missing key or empty
-		// value makes the android lookup throw.
+		// value makes the platform lookup throw.
 		Dictionary<string, AppInfoObject> data = PlayFab.Json.JsonWrapper.DeserializeObject<Dictionary<string, AppInfoObject>>(versionData);
 		
-		// Always reads the Android entry, whatever the running platform.
-		AppInfo = data[kAndroidKey];
+		// Reads the iOS entry on iOS and the Android entry on every other platform.
+		AppInfo = data[Application.platform == RuntimePlatform.IPhonePlayer ? kIosKey : kAndroidKey];
 
 		int currentVersion = VersionToValue(Application.version);
 		int latestVersion = VersionToValue( AppInfo.latestId );
