@@ -775,12 +775,11 @@ public class AccountManager : MonoBehaviour {
         string checkUsername = username; 
 		int number = 0;
 		bool found = false;
+		bool failed = false;
 		bool callServer = true;
 		
 		Action<bool> localActionResultHandler = delegate(bool result) {
 			if (result) {
-				// Any other error code throws inside the callback, and the loop then never
-				// finishes.
 				throw new UnityException("We should never be able to log in here");
 			}
 			PlayFabErrorCode error = PlayFabAccountManager.LastPlayFabError.Error;
@@ -798,7 +797,10 @@ public class AccountManager : MonoBehaviour {
 					return;
                 
 			}
-			throw new UnityException("We screwed up somewhere: " + error.ToString());
+			// Any other error code ends the loop and reports false to the caller.
+			Debug.LogError("Unique username check failed: " + error.ToString());
+			failed = true;
+			found = true;
 		};  
 		
 		while (!found) {
@@ -807,6 +809,12 @@ public class AccountManager : MonoBehaviour {
 				callServer = false;
 			}			
 			yield return new WaitForSeconds (0.01f);
+		}
+		if (failed) {
+			if (resultAction != null) {
+				resultAction (false);
+			}
+			yield break;
 		}
 		AccountData.Instance.UserInfo.UniqueUserName = checkUsername;
 		if (resultAction != null) {

@@ -281,6 +281,13 @@ public class AccountJobTests
     TestEngine.StartLoggedIn();
     PlayFabServer.AddPlayer("Joe9", "x");
     PlayFabServer.AddPlayer("Joe91", "y");
+    AccountScene.BuildLanding();
+    bool? unreachable = null;
+    PlayFabServer.Unavailable = true;
+    AccountManager.Instance.GenerateUniqueUsername("Joe", ok => unreachable = ok);
+    AccountScene.RunUntil(() => unreachable != null);
+    Assert.False(unreachable);
+    PlayFabServer.Unavailable = false;
     bool done = false;
 
     AccountManager.Instance.GenerateUniqueUsername("Jo_e 9!", ok => done = ok);
