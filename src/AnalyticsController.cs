@@ -284,13 +284,14 @@ public class AnalyticsController : MonoBehaviour
                                 .AddParam("missionName", "base mission")
                                 .AddParam("missionID", "1")
                                 .AddParam("isTutorial", false)
-                                .AddParam("newLevel", rewards.NewLevel)
                                 .AddParam("xpGained", serverStats.GainedXP)
                                 .AddParam("serverScore", serverStats.CalculatedScore)
                                 .AddParam("userLevel", HeroData.Instance.LevelData.Level)
                                 .AddParam("reward", new Product()
                                     .AddParam("rewardName", "GameRewards")
                                     .AddParam("rewardProducts", products));
+        if (rewards != null)
+            gameEvent.AddParam("newLevel", rewards.NewLevel);
         DDNA.Instance.RecordEvent(gameEvent);
     }
 
