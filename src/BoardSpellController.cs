@@ -531,7 +531,7 @@ public class BoardSpellController : StateController
 
         BoardSpellAction.MakeInactive();
 
-        DestroyObject( BoardSpellAction );
+        DestroyObject( SpellActionObject );
 
         SpellActive = false;
         HelpActive = false;
