@@ -45,7 +45,10 @@ public class BoardStatus : MonoBehaviour
 	private void Awake()
 	{
 		if (Instance != null && Instance != this)
+		{
 			Destroy(gameObject);
+			return;
+		}
 
 		Instance = this;
 	}
