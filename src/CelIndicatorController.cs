@@ -42,9 +42,10 @@ public class CelIndicatorController : MonoBehaviour
         if (Instance != null && Instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
-        // Assigned even when a duplicate is destroyed, so the last instance wins.
+        // Assigned only when no other instance exists, so the first instance wins.
         Instance = this;
     }
 
@@ -124,8 +125,9 @@ public class CelIndicatorController : MonoBehaviour
         ItemNotification = null;
 
         HideCelIndicator();
-        // Invoked without a null check, unlike the other completion paths.
-        indicatorCompletedEvent();
+        // Invoked with a null check, like the other completion paths.
+        if (indicatorCompletedEvent != null)
+            indicatorCompletedEvent();
     }
 
     public void ShowLootActivation(string lootId)
