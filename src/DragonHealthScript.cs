@@ -23,9 +23,10 @@ public class DragonHealthScript : MonoBehaviour {
 	
 	void Awake() {
 
-		// A duplicate is destroyed, but Instance is still set to it afterwards.
+		// A duplicate is destroyed and does not replace Instance.
 		if (Instance != null && Instance != this) {
 			Destroy(this.gameObject);
+			return;
 		}
 		Instance = this;		
 		// Goes through the setter so the hearts start hidden.
