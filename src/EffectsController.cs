@@ -31,12 +31,13 @@ public class EffectsController : MonoBehaviour {
 
 	public static EffectsController Instance { get; private set; }
 	/// <summary>
-	/// A second instance destroys its GameObject but still overwrites Instance below, so the newest
-	/// Awake wins the static reference.
+	/// A second instance destroys its GameObject and returns, so the first Awake keeps the static
+	/// reference.
 	/// </summary>
 	void Awake() {
 		if (Instance != null && Instance != this) {
 			Destroy(this.gameObject);
+			return;
 		}
 		
 		Instance = this;
