@@ -63,6 +63,7 @@ public class EndGamePresentation : StateController
 		if (Instance != null && Instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 		Instance = this;
 		EndGameActive = false;
@@ -214,9 +215,8 @@ public class EndGamePresentation : StateController
 	{
 		if (ConnectionManager.Instance.IsConnected == ConnectionManager.eConnection.True)
 		{
-			// Called every frame while connected, since this state never changes itself on
-			// success.
-			ServerResultData.RunGameCompleteServerScript();
+			// ServerContact runs the server script once the connection is back.
+			NextState(GameState.ServerContact.ToString());
 		}
 		else if (WaitTimer < 0.0f)
 		{

@@ -167,6 +167,34 @@ public class PuzzleJobTests
   }
 
   [Fact]
+  public void AGameEndedOfflineRunsGameFinishedOnceTheConnectionIsBack()
+  {
+    List<string> exceptions = StartGame();
+    int calls = 0;
+    PlayFabServer.SetCloudScript("GameFinished", call =>
+    {
+      calls++;
+      return new { };
+    });
+    ClearBoard();
+    PuzzleGameBoard.Instance.AddMonster(MonsterType.Monster, 1, 2);
+    Swipe(KeyCode.A);
+    FillWithoutMoves();
+    GameObjectSceneConnector connector = GameObject.Find("SceneConnector").GetComponent<GameObjectSceneConnector>();
+    connector.ErrorMenuController = MiscMenuScene.ErrorMenus(connector.transform);
+    Swipe(KeyCode.D, "EndSequence");
+    ConnectionManager.Instance.ConnectionError();
+    RunUntil(() => EndGamePresentation.Instance.CurrentStateName == "NoConnection");
+
+    ConnectionManager.Instance.ConnectionConfirmed();
+    RunUntil(() => EndGamePresentation.Instance.CurrentStateName != "NoConnection", 100);
+    EngineLoop.RunFrames(30);
+
+    Assert.Equal(1, calls);
+    Assert.Empty(exceptions);
+  }
+
+  [Fact]
   public void PostGameMenuFreeGiftClaimsGemsOnceThenWaitsForItsTimer()
   {
     TestEngine.StartLoggedIn();
