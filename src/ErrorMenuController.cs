@@ -75,13 +75,13 @@ public class ErrorMenuController : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the flag first so ClearConnectionError recognises this menu.
+    /// Sets the flag so ClearConnectionError recognises this menu.
     /// </summary>
     public void RaiseConnectionError(System.Action buttonAction)
     {
-        ErrorIsNoConnection = true;
         GameObject menu = Instantiate(NoConnectionPrefab);
         AttachMenu(menu);
+        ErrorIsNoConnection = true;
         CurrentMenu = menu.GetComponent<ErrorMenu>();
 
         CurrentMenu.RaiseConnectionError(buttonAction);
@@ -154,5 +154,6 @@ public class ErrorMenuController : MonoBehaviour
 
         menuRectTransform.offsetMax = new Vector2();
         menuRectTransform.offsetMin = new Vector2();
+        ErrorIsNoConnection = false;
     }
 }

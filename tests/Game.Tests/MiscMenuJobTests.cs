@@ -76,7 +76,9 @@ public class MiscMenuJobTests
     PlayFabServer.Unavailable = false;
     RunUntil(() => ConnectionManager.Instance.IsConnected == ConnectionManager.eConnection.True, 400);
     Assert.Equal(AccountManager.InternetConnectionStrategy.Connected, AccountManager.Instance.ConnectionStrategy);
-    Assert.False(ErrorController.Instance.HasAnError);
+    // The server error raised after the no-connection menu stays until the player closes it.
+    Assert.True(ErrorController.Instance.HasAnError);
+    Assert.Contains("SimpleError", ErrorMenusShown());
     Assert.Null(menus.MainCanvas.transform.Find("NoConnection(Clone)"));
   }
 
