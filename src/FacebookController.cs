@@ -71,8 +71,17 @@ public class FacebookController : MonoBehaviour
 
         FacebookDelegate<ILoginResult> loginResult = (result) =>
         {
+            HandleResult(result);
+
+            bool success = result != null && string.IsNullOrEmpty(result.Error) && !result.Cancelled && result.AccessToken != null;
+            if (success)
+            {
+                IsLoggedIn = true;
+                AccessToken = result.AccessToken;
+            }
+
             if (resultAction != null)
-                resultAction.Invoke(true);
+                resultAction.Invoke(success);
         };
 
         // Asks only for read permissions: profile, email and friend list.
