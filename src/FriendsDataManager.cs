@@ -130,16 +130,23 @@ public class FriendsDataManager : IGameData
             }
         };
 
-        // The add-friend callback only brings count from 2 to 1, so its completion branch does not
-        // run here; resultAction is reached through the cloud script callback.
+        // Whichever of the add-friend and cloud script callbacks brings count to 0 refreshes the
+        // friends list and reports the combined result.
         FriendsListData.Instance.ClientAddFriend(friendName, addFriendAction);
 
         FriendsServerQueryObject queryData = new FriendsServerQueryObject(AccountData.Instance.UserInfo.UniqueUserName, friendName);
         AccountManager.CloudScriptResponseDelegate resultDelegate = delegate (Dictionary<string, string> data, bool result)
         {
-            if (resultAction != null)
+            acceptResult = result;
+            count--;
+            if (count == 0)
             {
-                resultAction(result);
+                AccountManager.Instance.GetFriendsList();
+
+                if (resultAction != null)
+                {
+                    resultAction(addFriendResult && acceptResult);
+                }
             }
         };
 
