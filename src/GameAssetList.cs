@@ -14,7 +14,10 @@ public class GameAssetList : MonoBehaviour
 	private void Awake()
 	{
 		if (Instance != null && Instance != this)
+		{
 			Destroy(gameObject);
+			return;
+		}
 
 		Instance = this;
 		// Survives scene loads so the sprite and audio arrays stay reachable through Instance.

@@ -41,13 +41,18 @@ public class EngineBehaviourTests
   }
 
   [Fact]
-  public void TimedEventManagerSurvivesSceneLoadsAndItsDuplicateRemovesItself()
+  public void TimedEventManagerAndAssetListSurviveSceneLoadsAndTheirDuplicatesRemoveThemselves()
   {
     TestEngine.Fresh();
-    SceneManager.SetSceneContent("Loading", () => new GameObject("TimedEvents").AddComponent<TimedEventManager>());
+    SceneManager.SetSceneContent("Loading", () =>
+    {
+      new GameObject("TimedEvents").AddComponent<TimedEventManager>();
+      new GameObject("GameAssetList").AddComponent<GameAssetList>();
+    });
     SceneManager.LoadScene("Loading");
     EngineLoop.RunFrame();
     TimedEventManager manager = TimedEventManager.Instance;
+    GameAssetList assets = GameAssetList.Instance;
     Assert.NotNull(manager);
     manager.AddGameTimedEvent("daily", new TimedGameEvent(TimedEventManager.TimedEventType.Daily, () => "2000-01-01"));
 
@@ -60,6 +65,8 @@ public class EngineBehaviourTests
     Assert.Same(manager, TimedEventManager.Instance);
     Assert.True(manager != null);
     Assert.Single(Object.FindObjectsOfType<TimedEventManager>());
+    Assert.Same(assets, GameAssetList.Instance);
+    Assert.True(assets != null);
     Assert.True(manager.Remaining("daily") < System.TimeSpan.Zero);
   }
 }
