@@ -606,6 +606,8 @@ public class GameBoardHelpers
 				monsterPiece.StartSwipeAction();
 				changePiece.SetPieceToCell(targetCel);
 				changePiece.SetToPiecePosition(monsterPiece);
+				changePiece.WalkToCell(targetCel);
+				changePiece.ChangeIn();
 			}
 			
 			return PuzzleGameBoard.InteractionType.PiecesInteracted;
