@@ -174,9 +174,12 @@ public class GameBoardOverlayController : MonoBehaviour {
 			SettingsMenu = null;
 		}
 		settingsReturnAction( result );
-		// The callback fires once and is then cleared, so a second result from the same menu would
-		// hit a null callback.
-		settingsReturnAction = null;
+		// The callback is cleared only once the menu closes, so every result from an open menu
+		// reaches the caller.
+		if ( result == false )
+		{
+			settingsReturnAction = null;
+		}
 	}
 
 	public void ActivatePhilosophersStoneRequest( System.Action< bool > returnAction )
