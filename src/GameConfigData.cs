@@ -136,17 +136,16 @@ public class GameConfigData :IGameData
     }
 
     /// <summary>
-    /// A key missing from title data passes an empty string to the deserializer, which replaces the
-    /// defaults rather than keeping them.
+    /// A key missing from title data falls back to the same default data used at Awake.
     /// </summary>
     private void UpdateGameConfig()
     {
-        MonsterPairSpawn = PlayFab.Json.JsonWrapper.DeserializeObject<PairSpawnProbability>(TitleData.Instance.GetValueAsString(kMonsterPairWeightingId, string.Empty));
-        ScrollSpawnList = PlayFab.Json.JsonWrapper.DeserializeObject<Dictionary<string, int>>(TitleData.Instance.GetValueAsString(kScrollSpawnProbabilityId, string.Empty));
-        StrengthLevelList = PlayFab.Json.JsonWrapper.DeserializeObject<Dictionary<string, int>>(TitleData.Instance.GetValueAsString(kStrengthLevelValuesId, string.Empty));
-        StrengthLevelLoveList = PlayFab.Json.JsonWrapper.DeserializeObject<Dictionary<string, int>>(TitleData.Instance.GetValueAsString(kStrengthLevelValuesLoveId, string.Empty));
-        ObjectSpawnData = PlayFab.Json.JsonWrapper.DeserializeObject<SpawnObjectData>(TitleData.Instance.GetValueAsString(kSpawnObjectDataId, string.Empty));
-        ScoreData = PlayFab.Json.JsonWrapper.DeserializeObject<EventScoreData>(TitleData.Instance.GetValueAsString(kEventScoreDataId, string.Empty));
+        MonsterPairSpawn = PlayFab.Json.JsonWrapper.DeserializeObject<PairSpawnProbability>(TitleData.Instance.GetValueAsString(kMonsterPairWeightingId, DefaultTitleData.MonsterPairWeighting));
+        ScrollSpawnList = PlayFab.Json.JsonWrapper.DeserializeObject<Dictionary<string, int>>(TitleData.Instance.GetValueAsString(kScrollSpawnProbabilityId, DefaultTitleData.ScrollSpawnProbability));
+        StrengthLevelList = PlayFab.Json.JsonWrapper.DeserializeObject<Dictionary<string, int>>(TitleData.Instance.GetValueAsString(kStrengthLevelValuesId, DefaultTitleData.StrengthLevelValues));
+        StrengthLevelLoveList = PlayFab.Json.JsonWrapper.DeserializeObject<Dictionary<string, int>>(TitleData.Instance.GetValueAsString(kStrengthLevelValuesLoveId, DefaultTitleData.StrengthLevelValues));
+        ObjectSpawnData = PlayFab.Json.JsonWrapper.DeserializeObject<SpawnObjectData>(TitleData.Instance.GetValueAsString(kSpawnObjectDataId, DefaultTitleData.SpawnObjectData));
+        ScoreData = PlayFab.Json.JsonWrapper.DeserializeObject<EventScoreData>(TitleData.Instance.GetValueAsString(kEventScoreDataId, DefaultTitleData.EventScoreData));
     }
 
     /// <summary>
