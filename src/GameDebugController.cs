@@ -36,6 +36,7 @@ public class GameDebugController : MonoBehaviour
 		if (Instance != null && Instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 		
 		Instance = this;
