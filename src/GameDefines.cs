@@ -172,7 +172,7 @@ public class GameDefines : MonoBehaviour
     public const string BasicMonsterString = "BasicMonster";
     public const string Level5MonsterString = "Level5Monster";
     public const string Level10MonsterString = "Level10Monster";
-    public const string SwapSpellString = "Bomb";
+    public const string SwapSpellString = "Swap";
     public const string TeleportSpellString = "Teleport";
     public const string ColumnSpellString = "Column";
     public const string RowSpellString = "Row";
