@@ -67,11 +67,12 @@ public class GameEventsManager : MonoBehaviour
     public int CurrentSwipeDungeonCreated { get; set; }
     private void Awake()
     {
-        // A second copy destroys its GameObject, but execution carries on, so Instance is still
-        // reassigned to the copy being destroyed.
+        // A second copy destroys its GameObject and returns, so Instance keeps pointing at the
+        // first.
         if (Instance != null && Instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         Instance = this;
