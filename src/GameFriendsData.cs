@@ -154,9 +154,9 @@ public class GameFriendsData : IGameData
 
     public bool IsAFriendByUniqueUsername(string username)
     {
-        // UniqueUsername is only set once user data has arrived; before that it is null and this
-        // lambda would throw for such a friend.
-        GameFriendInfo friendInfo = Friends.Find(e => e.UniqueUsername.Equals(username));
+        // UniqueUsername is only set once user data has arrived; before that it is null and such
+        // a friend does not match.
+        GameFriendInfo friendInfo = Friends.Find(e => e.UniqueUsername != null && e.UniqueUsername.Equals(username));
 
         return friendInfo != null;
     }
