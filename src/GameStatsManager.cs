@@ -80,12 +80,11 @@ public class GameStatsManager : MonoBehaviour {
 	
 	void Awake()
     {
-        // A duplicate destroys its own GameObject but still falls through and takes over Instance
-        // below.
+        // A duplicate destroys its own GameObject and leaves Instance with the existing manager.
         if (Instance != null && Instance != this)
         {
             Destroy( gameObject );
-
+            return;
         }
         Instance = this;
 
