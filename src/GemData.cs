@@ -162,7 +162,9 @@ public class GemData : IGameData
     {
         // The extra tags JSON replaces the "none" defaults; an item matches only if its id equals
         // a tag exactly.
-        ExtraTags = JsonWrapper.DeserializeObject<GemShopExtraTags>(TitleData.Instance.GetValueAsString(kExtraTagsKey, string.Empty));
+        string extraTagsJson = TitleData.Instance.GetValueAsString(kExtraTagsKey, string.Empty);
+        GemShopExtraTags parsedTags = string.IsNullOrEmpty(extraTagsJson) ? null : JsonWrapper.DeserializeObject<GemShopExtraTags>(extraTagsJson);
+        ExtraTags = parsedTags ?? new GemShopExtraTags { BestValue = "none", MostPopular = "none" };
         CheckUpdateGemShopExtraTags();
     }
 
