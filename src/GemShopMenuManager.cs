@@ -61,6 +61,12 @@ public class GemShopMenuManager : MenuScreen
         UpdateShopItems();
     }
 
+    private void OnDestroy()
+    {
+        GemData.Instance.gemShopDataChangedEvent -=
+            Instance_gemShopDataChangedEvent;
+    }
+
     void UpdateShopItems()
     {
         int currentItemsCount = GemData.Instance.NumGemShopItems;
@@ -128,6 +134,10 @@ public class GemShopMenuManager : MenuScreen
         }
 
         // detailsMenu is only set after a buy press has created one.
+        if (detailsMenu == null)
+        {
+            return;
+        }
         detailsMenu.UpdateFields(newCell.gemShopItemData, newCell.IconImage.sprite);
             MenuManager.Instance.PushMenu(detailsMenu.GetComponent<Animator>());
     }
