@@ -35,7 +35,7 @@ public class GridHelpers : MonoBehaviour {
         if (Instance != null && Instance != this)
         {
             Destroy( gameObject ); 
-
+            return;
         }
 
         Instance = this;
