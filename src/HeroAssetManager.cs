@@ -192,7 +192,7 @@ public class HeroAssetManager: MonoBehaviour
                 stat.RefCount--;
                 break;
             case HeroSceneStat.eStat.Loading:
-                stat.RefCount++;
+                StartCoroutine(RemoveHeroLoadingCoroutine(name));
                 break;
         }
     }
@@ -225,7 +225,7 @@ public class HeroAssetManager: MonoBehaviour
             yield return null;
         }
 
-        RemoveHeroLoaded(name);
+        RemoveHeroScene(name);
     }
 
 	/// <summary>
@@ -286,6 +286,6 @@ public class HeroAssetManager: MonoBehaviour
             yield return null;
         }
 
-        AddHeroUnloaded(name);
+        AddHeroScene(name);
     }
 }
