@@ -309,8 +309,9 @@ public class HeroGameResourceManager : MonoBehaviour
             return requestFriend;
 
         // if we still didn't get a friend clone one of the existing friends!
-        int whichFriend = Random.Range(0, FriendsActive.Count);
-        return FriendsActive[whichFriend];
+        List<string> pool = FriendsActive.Count > 0 ? FriendsActive : NextFriends;
+        int whichFriend = Random.Range(0, pool.Count);
+        return pool[whichFriend];
     }
 
     private void CheckUnloadingFriends()
