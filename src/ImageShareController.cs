@@ -125,7 +125,7 @@ public class ImageShareController : MonoBehaviour
             
         if (buttonTime > 0f)
         {
-            ShareButton.gameObject.SetActive(false);
+            ShareButton.gameObject.SetActive(true);
             if (buttonTime < time)
                 buttonTime = time;
             return;
