@@ -26,7 +26,7 @@ public class InputController : MonoBehaviour {
         if (Instance != null && Instance != this)
         {
             Destroy( gameObject ); 
-
+            return;
         }
         Instance = this;
 
