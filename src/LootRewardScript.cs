@@ -76,6 +76,8 @@ public class LootRewardScript : StateController
     public void BackPressed()
     {
         RewardsList.Clear();
+        SimpleTouchHandler.Instance.touchReleaseEvent -= Instance_touchReleaseEvent;
+        NextState(RewardStates.Idle.ToString());
         EndAction();
         UpdateVirtualCurrency();
     }
