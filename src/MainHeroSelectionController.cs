@@ -358,7 +358,7 @@ public class MainHeroSelectionController : MonoBehaviour
             percent = DragPercent(Mathf.Abs(DragDistance));
         }
         // After a rotation, HeroEntries[0] is a different entry than the one that wrapped.
-        this.HeroEntries[0].SnapToPosition(this.EntryPositions[0], this.EntryScales[0]);
+        this.HeroEntries[0].SnapToPosition(this.EntryPositions[this.HeroEntries.Count - 1], this.EntryScales[this.HeroEntries.Count - 1]);
         for (int i = 1;i < this.HeroEntries.Count;i++)
         {
             int copyFromIndex = i - 1;
