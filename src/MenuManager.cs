@@ -568,8 +568,8 @@ public class MenuManager : MonoBehaviour
 		if( wantToClose )
 		{
 			MenuScreen screen = anim.GetComponent<MenuScreen>();
-			// Assumes every panel passed here has a MenuScreen component.
-			if( screen.DestructOnClose )
+			// Panels without a MenuScreen component are disabled rather than destroyed.
+			if( screen != null && screen.DestructOnClose )
 			{
 				Destroy( anim.gameObject );
 			}
