@@ -13,7 +13,10 @@ public class MenuNameManager : MonoBehaviour
     {
         // Only one NameManager should be allowed, destroy any others
         if (Instance != null && Instance != this)
+        {
             Destroy(gameObject);
+            return;
+        }
         Instance = this;
     }
 
