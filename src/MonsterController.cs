@@ -14,6 +14,7 @@ public class MonsterController : MonoBehaviour
     if (Instance != null && Instance != this)
     {
       Destroy(this.gameObject);
+      return;
     }
 	      Instance = this;     
   }  
