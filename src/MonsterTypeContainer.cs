@@ -27,6 +27,7 @@ public class MonsterTypeContainer : PieceTypeContainer
 		if( Instance != null && Instance != this )
 		{
 			Destroy( gameObject );
+			return;
 		}
 			
 		// set the instance to this
