@@ -38,6 +38,7 @@ public class MoveToTargetVelocity : MonoBehaviour {
 		if(IsRunning) {
 			var speed = Velocity * Time.deltaTime;
 			var pos = (Vector3)Vector2.MoveTowards(transform.position, targetPos, speed);
+			pos.z = transform.position.z;
 			transform.position = pos;
 			currentDistance = Vector2.Distance(transform.position, targetPos);
 			// If startDistance is 0, this divides by zero, but MoveTowards has already arrived and
