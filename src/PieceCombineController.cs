@@ -25,11 +25,12 @@ public class PieceCombineController : MonoBehaviour
 	
 	void Awake () 
 	{
-		// A second instance destroys its own GameObject, but execution continues and Instance is
-		// still reassigned to this one.
+		// A second instance destroys its own GameObject and leaves Instance pointing at the
+		// existing one.
 		if(Instance != null && Instance != this)
 		{
 			Destroy (this.gameObject);
+			return;
 		}
 		Instance = this;
 	}
