@@ -22,6 +22,7 @@ public class PieceHelpManager : MonoBehaviour
         if (Instance != null && Instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         Instance = this;
@@ -117,7 +118,8 @@ public class PieceHelpManager : MonoBehaviour
     /// </summary>
     private IEnumerator WaitAnimation()
     {
+        GameObject popup = HelpScript.gameObject;
         yield return new WaitForSeconds(0.5f);
-        Destroy(HelpScript.gameObject);
+        Destroy(popup);
     }
 }
