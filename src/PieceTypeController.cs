@@ -13,6 +13,7 @@ public class PieceTypeController : MonoBehaviour
 		if(Instance != null && Instance != this)
 		{
 			Destroy (this.gameObject);
+			return;
 		}
 		Instance = this;
 	}
