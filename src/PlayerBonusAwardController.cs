@@ -22,7 +22,7 @@ public class PlayerBonusAwardController : MonoBehaviour {
 	private GameObject BonusEffect;
 
 	void Awake() {
-		if (Instance != null && Instance != this) {	Destroy(gameObject); }
+		if (Instance != null && Instance != this) {	Destroy(gameObject); return; }
 		Instance = this;
 	}
 
