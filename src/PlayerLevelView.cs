@@ -25,6 +25,12 @@ public class PlayerLevelView : MonoBehaviour
         AccountData.userDisplayNameChanged += new Action(Instance_displayNameChangedEvent);
     }
 
+    void OnDestroy()
+    {
+        HeroData.Instance.heroLevelDataChangedEvent -= new Action(Instance_heroLevelDataChangedEvent);
+        AccountData.userDisplayNameChanged -= new Action(Instance_displayNameChangedEvent);
+    }
+
     void Instance_displayNameChangedEvent()
     {
         PlayerDisplayNameBackText.text = AccountData.Instance.UserInfo.DisplayName;
