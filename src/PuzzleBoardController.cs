@@ -24,7 +24,7 @@ public class PuzzleBoardController : MonoBehaviour {
 
 
     void Awake() {
-        if (Instance != null && Instance != this) { Destroy(gameObject); }
+        if (Instance != null && Instance != this) { Destroy(gameObject); return; }
         Instance = this;
 
         openParameterId = Animator.StringToHash(openAnimatorParameterName);
