@@ -91,6 +91,7 @@ public class QuestActionController : MonoBehaviour
 		if (Instance != null && Instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 		Instance = this;
 
