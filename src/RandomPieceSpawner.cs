@@ -27,6 +27,7 @@ public class RandomPieceSpawner : MonoBehaviour
 		if( Instance != null && Instance != this )
 		{
 			Destroy( gameObject );
+			return;
 		}
 			
 		// set the instance to this
