@@ -132,7 +132,7 @@ public class RewardsMenu : MonoBehaviour
     private void TouchPointerUpEvent()
     {
         RemoveTouchEvent();
-        buttonPressAction();
+        ButtonPressed();
     }
 
     public void SetNextSuccessReward(Action buttonAction)
