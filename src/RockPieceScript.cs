@@ -29,6 +29,7 @@ public class RockPieceScript : MonoBehaviour
 		
 		ParticleEffectsHelpers pfxHelper = spell.GetComponent<ParticleEffectsHelpers>();
 		float duration = pfxHelper.GetParticleDuration();
+		Object.Destroy(spell, duration);
 
         // The two half waits add up to the full particle duration, so the effect object is
         // destroyed only after its particles have played out.
