@@ -13,7 +13,7 @@ public class ScreenCapture : MonoBehaviour
 
     void Start()
     {
-        screenCap = new Texture2D(Screen.width / 2, Screen.height / 2, TextureFormat.RGB24, false);
+        screenCap = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
     }
 
     /// <summary>
