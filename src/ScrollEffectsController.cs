@@ -19,6 +19,7 @@ public class ScrollEffectsController : MonoBehaviour {
 	void Awake() {
 		if (Instance != null && Instance != this) {
 			Destroy(this.gameObject);
+			return;
 		}
 		
 		Instance = this;
