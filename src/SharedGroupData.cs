@@ -87,10 +87,10 @@ public class SharedGroupData : MonoBehaviour
             switch (result)
             {
                 case ServerError.NoGroup:
-                    // When createIfNone is set, resultAction is also handed to the create call, so
-                    // the caller is called twice: false here, then again with the create result.
+                    // When createIfNone is set, resultAction is handed to the create call, so
+                    // the caller gets only the create result, not false here.
                     if (createIfNone) CreateSharedGroup(groupId, resultAction);
-                    if (resultAction != null) resultAction(success);
+                    else if (resultAction != null) resultAction(success);
                     break;
                 case ServerError.Unknown:
                     ErrorController.Instance.ProcessPlayfabError(PlayFabAccountManager.LastPlayFabError);
