@@ -23,8 +23,9 @@ public class SimpleSpriteFader : MonoBehaviour
 
     public void FadeTo(float start, float target, float time)
     {
-        // Alpha is set to the target before the tween starts. The start argument is never read.
-        SetFade(target);
+        // Alpha is set to the start value before the tween starts, and the renderer is turned on.
+        SetFade(start);
+        sprite.enabled = true;
         iTween.FadeTo(gameObject, target, time);
     }
 
