@@ -145,7 +145,7 @@ public class SoundManager : MonoBehaviour
     }
 
     /// <summary>
-    /// With music at 0 the clip is assigned but not played, and the callback is dropped and never
+    /// With music at 0 the clip is not played, and the callback is dropped and never
     /// called.
     /// </summary>
     public void PlayMusicOnce(AudioClip clip, Action endMusicAction)
@@ -156,7 +156,7 @@ public class SoundManager : MonoBehaviour
         }
 
         musicSource.Stop();
-        musicSource.clip = clip;
+        musicSource.clip = null;
         if (MusicVolume > 0)
         {
             musicSource.volume = GetFloatValue(MusicVolume);
