@@ -18,6 +18,7 @@ public class SpellSelectorController : MonoBehaviour {
 	void Awake() {
 		if (Instance != null && Instance != this) {
 			Destroy(this.gameObject);
+			return;
 		}
 		
 		Instance = this;
