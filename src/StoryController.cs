@@ -376,6 +376,7 @@ public class StoryController : MonoBehaviour
             if(!HeroData.Instance.PlatinumGame)
                 CurrentIndex = GetNextTextIndex(CurrentIndex + 1);
 
+            SimpleTouchHandler.Instance.touchReleaseEvent -= StateOnTouchReleaseEvent;
             SetState(StoryState.MovingOff);
         }
     }
@@ -497,17 +498,17 @@ public class StoryController : MonoBehaviour
                 if (textReveal.RevealComplete && RevealComplete)
                 {
                     SimpleTouchHandler.Instance.touchReleaseEvent -= StateComingOnTouchReleaseEvent;
-                    // The heroic path also moves into On, not HeroicOn, so the release handler for
-                    // On drives it.
-                    SetState(StoryState.On);
+                    // The heroic path moves into HeroicOn, which uses the same release handler as
+                    // On.
+                    SetState(StoryState.HeroicOn);
                 }
-                if(WaitTime < 0f)
+                if(WaitTime > 0f)
                     WaitTime -= Time.deltaTime;
 
                 break;
 
             case StoryState.HeroicOn:
-                if (WaitTime < 0f)
+                if (WaitTime > 0f)
                     WaitTime -= Time.deltaTime;
 
                 break;
@@ -521,13 +522,13 @@ public class StoryController : MonoBehaviour
                     SimpleTouchHandler.Instance.touchReleaseEvent -= StateComingOnTouchReleaseEvent;
                     SetState(StoryState.On);
                 }
-                if(WaitTime < 0f)
+                if(WaitTime > 0f)
                     WaitTime -= Time.deltaTime;
 
                 break;
 
             case StoryState.On:
-                if (WaitTime < 0f)
+                if (WaitTime > 0f)
                     WaitTime -= Time.deltaTime;
 
                 break;
