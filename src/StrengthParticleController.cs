@@ -28,14 +28,15 @@ public class StrengthParticleController : MonoBehaviour
 
 	public void DoStrengthEffect(Vector3 localPos, int addValue)
 	{
-		// Only the latest value is kept, so overlapping effects all add the value from the most
-		// recent call.
+		// The value is stored here and captured by MoveCoroutine before its first yield, so each
+		// effect adds its own value.
 		AddToBarValue = addValue;
 		StartCoroutine(MoveCoroutine(localPos));
 	}
 
 	IEnumerator MoveCoroutine(Vector3 localPos)
 	{
+		int value = AddToBarValue;
 		// The particle appears 0.3 seconds after the request, not at once.
 		yield return new WaitForSeconds(0.3f);
 		GameObject effect = Instantiate(EffectPrefab);
@@ -43,7 +44,7 @@ public class StrengthParticleController : MonoBehaviour
 		effect.transform.localPosition = localPos;
 		MoveToTargetVelocity mover = effect.GetComponent<MoveToTargetVelocity>();
 		Vector3 targetPos = UIController.Instance.StrengthObject.transform.position;
-		mover.StartEffect(targetPos, OneEndAction);
+		mover.StartEffect(targetPos, () => { AddToBarValue = value; OneEndAction(); });
 		ActiveEffects.Add(mover);
 	}
 
