@@ -49,6 +49,7 @@ public class SwipeSoundManager : MonoBehaviour
 		if (Instance != null && Instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 		Instance = this;
 	}
