@@ -61,7 +61,7 @@ public class TokenData : IGameData {
 		tokenData.Clear();
 		foreach (PlayFab.ClientModels.CatalogItem entry in CatalogData.Instance.CurrentCatalog)
 		{
-			if(entry.ItemClass.Equals("token_pack"))
+			if("token_pack".Equals(entry.ItemClass))
 			{
 				TokenDataModel tokenEntry = new TokenDataModel(entry);
 				tokenData.Add(tokenEntry);
