@@ -26,9 +26,9 @@ public class TowerPairController : MonoBehaviour
         // if the singleton hasn't been initialized yet
         if (Instance != null && Instance != this)
         {
-            // Destroys a duplicate, but execution still falls through and the assignment below
-            // makes the newest object the Instance.
+            // Destroys a duplicate and keeps the existing object as the Instance.
             Destroy(this.gameObject);
+            return;
         }
 
         Instance = this;
