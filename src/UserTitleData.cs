@@ -122,6 +122,7 @@ public class UserTitleData : MonoBehaviour
         if (!userTitleData.Data.ContainsKey(key))
         {
             if (!keysChanged.Contains(key)) keysChanged.Add(key);
+            keysRemoved.Remove(key);
 
             userTitleData.Data.Add(key, value);
             dataChanged = true;
