@@ -44,6 +44,7 @@ public class WeatherController : StateController
 		if (Instance != null && Instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 		Instance = this;
 		WeatherEntryActive = null;
@@ -70,9 +71,13 @@ public class WeatherController : StateController
 		{
 			return;
 		}
-		// An unknown name gives null from Find, and a null NextEntry never triggers the outro, so
-		// the request is ignored.
-		NextEntry = GetWeatherEffect(name);
+		// An unknown name gives null from Find and is not stored, so the request is ignored and
+		// any pending change is kept.
+		WeatherEntry requestedEntry = GetWeatherEffect(name);
+		if (requestedEntry != null)
+		{
+			NextEntry = requestedEntry;
+		}
 	}
 
 	public WeatherEntry GetWeatherEffect(string name)
