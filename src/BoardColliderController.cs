@@ -18,6 +18,7 @@ public class BoardColliderController : MonoBehaviour
         if( Instance != null && Instance != this )
         {
             Destroy( gameObject );
+            return;
         }
         Instance = this;
 

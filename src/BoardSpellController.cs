@@ -85,6 +85,7 @@ public class BoardSpellController : StateController
         if( Instance != null && Instance != this )
         {
             Destroy( gameObject );
+            return;
         }
         Instance = this;
     }

@@ -31,7 +31,10 @@ public class BoardSwiper : MonoBehaviour
 	private void Awake()
 	{
 		if (Instance != null && Instance != this)
+		{
 			Destroy(gameObject);
+			return;
+		}
 
 		Instance = this;
 		BoxCollider = GetComponent<BoxCollider2D>();

@@ -25,7 +25,10 @@ public class BoardTreasureCreator : MonoBehaviour
 	private void Awake()
 	{
 		if (Instance != null && Instance != this)
+		{
 			Destroy(gameObject);
+			return;
+		}
 
 		Instance = this;
 	}

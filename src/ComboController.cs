@@ -13,7 +13,10 @@ public class ComboController : MonoBehaviour
 	private void Awake()
 	{
 		if (Instance != null && Instance != this)
+		{
 			Destroy(gameObject);
+			return;
+		}
 
 		Instance = this;
 	}

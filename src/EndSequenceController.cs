@@ -14,10 +14,10 @@ public class EndSequenceController : StateController {
    private const string _objectName = "EndSequenceController";
 
    private void Awake() {
-      // A second instance destroys its own object but still takes over Instance, because
-      // assignment is not skipped.
+      // A second instance destroys its own object and leaves Instance as it is.
       if (Instance != null && Instance != this) {
          Destroy(gameObject);
+         return;
       }
       Instance = this;
    }

@@ -30,10 +30,10 @@ public class PieceChangeController : MonoBehaviour {
 
 	void Awake()
 	{
-		// A duplicate instance destroys its object, but Instance is still reassigned to it on the
-		// line below.
+		// A duplicate instance destroys its object and leaves Instance as it is.
 		if (Instance != null && Instance != this) {
 			Destroy (gameObject);
+			return;
 		}
 		Instance = this;
 	}

@@ -12,10 +12,11 @@ public class PieceContainerHelpManager : MonoBehaviour
 
     private void Awake()
     {
-        // A second instance destroys its GameObject, but Instance is still set to it below.
+        // A second instance destroys its GameObject and leaves Instance as it is.
         if (Instance != null && Instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         Instance = this;

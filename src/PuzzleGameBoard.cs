@@ -57,12 +57,12 @@ public class PuzzleGameBoard : MonoBehaviour {
     public event System.Action glayciaAbilityActivatedEvent;
 
     /// <summary>
-    /// Only one board is kept. A later copy destroys its own object, though Instance is still set
-    /// to it in this frame.
+    /// Only one board is kept. A later copy destroys its own object and leaves Instance as it is.
     /// </summary>
     void Awake() {
         if( Instance != null && Instance != this ) {
             Destroy( this.gameObject );
+            return;
         }
         Instance = this;
     } 

@@ -98,9 +98,11 @@ public class StoryController : MonoBehaviour
     {
         // Set the singleton
         if (Instance != null && Instance != this)
+        {
             Destroy(this.gameObject);
+            return;
+        }
 
-        // Runs even after Destroy on a duplicate, so the newest instance always becomes Instance.
         Instance = this;
     }
 

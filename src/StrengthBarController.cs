@@ -9,6 +9,7 @@ public class StrengthBarController : MonoBehaviour
 	void Awake() {
 		if (Instance != null && Instance != this) {
 			Destroy(this.gameObject);
+			return;
 		}
 		
 		Instance = this;

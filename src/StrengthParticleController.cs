@@ -17,6 +17,7 @@ public class StrengthParticleController : MonoBehaviour
 		if (Instance != null && Instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 		Instance = this;
 	}

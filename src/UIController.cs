@@ -26,11 +26,12 @@ public class UIController : MonoBehaviour
     #region Operators
     private void Awake()
     {
-        // A second copy destroys its own GameObject, but Instance is still set to it below, so the
-        // newest instance always wins the static reference.
+        // A second copy destroys its own GameObject and returns, so the first instance keeps the
+        // static reference.
         if (Instance != null && Instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         Instance = this;
