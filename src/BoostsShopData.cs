@@ -104,7 +104,7 @@ public class BoostsData : IGameData
         foreach (CatalogItem item in CatalogData.Instance.CurrentCatalog)
         {
             // Only catalog items of class "boost_class" are listed.
-            if (item.ItemClass.Equals("boost_class"))
+            if ("boost_class".Equals(item.ItemClass))
             {
                 BoostsShopItemData cData = new BoostsShopItemData(item);
                 boostsShopData.Add(cData);

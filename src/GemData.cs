@@ -177,13 +177,13 @@ public class GemData : IGameData
         {
             // A catalog item in neither class is skipped; only the first offer pack is ever
             // returned by GetGemShopOfferData.
-            if (catalogItem.ItemClass.Equals("currency_pack"))
+            if ("currency_pack".Equals(catalogItem.ItemClass))
             {
                 DataModel.GemShopItemData sourceData = new DataModel.GemShopItemData(catalogItem); 
                 gemShopData.Add(sourceData);
             }
             
-            if (catalogItem.ItemClass.Equals("offer_pack"))
+            if ("offer_pack".Equals(catalogItem.ItemClass))
             {
                 DataModel.GemShopItemData sourceData = new DataModel.GemShopItemData(catalogItem); 
                 shopOfferData.Add(sourceData);

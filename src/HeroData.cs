@@ -153,7 +153,7 @@ public class HeroData : IGameData
         
         foreach (CatalogItem catalogItem in CatalogData.Instance.CurrentCatalog)
         {
-            if (catalogItem.ItemClass.Equals("hero_class") || catalogItem.ItemClass.Equals("hero_class_ext"))
+            if ("hero_class".Equals(catalogItem.ItemClass) || "hero_class_ext".Equals(catalogItem.ItemClass))
             {
                 checkId = DataModel.HeroDataModel.GetLevelFromId(catalogItem.ItemId);
 
@@ -175,7 +175,7 @@ public class HeroData : IGameData
                 }
             }
 
-            if (catalogItem.ItemClass.Equals("hero_class_ver2") && IsVersion2Hero(catalogItem.ItemId))
+            if ("hero_class_ver2".Equals(catalogItem.ItemClass) && IsVersion2Hero(catalogItem.ItemId))
             {
                 DataModel.HeroDataModel sourceData = new DataModel.HeroDataModel(catalogItem); 
 
@@ -201,9 +201,9 @@ public class HeroData : IGameData
     {
         foreach (ItemInstance inventoryItem in accountInventory)
         {
-            if (inventoryItem.ItemClass.Equals("hero_class") 
-                || inventoryItem.ItemClass.Equals("hero_class_ext")
-                || inventoryItem.ItemClass.Equals("hero_class_ver2"))
+            if ("hero_class".Equals(inventoryItem.ItemClass) 
+                || "hero_class_ext".Equals(inventoryItem.ItemClass)
+                || "hero_class_ver2".Equals(inventoryItem.ItemClass))
             {
                 // Unlocks are only added, never removed, so an item leaving the inventory stays
                 // unlocked.

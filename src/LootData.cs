@@ -178,7 +178,7 @@ public class LootData : IGameData {
 			
 			// Only these two item classes count as loot; everything else in the catalog is
 			// skipped.
-			if ( !item.ItemClass.Equals("loot_class") && !item.ItemClass.Equals("loot_class_ext" ) ) {
+			if ( !"loot_class".Equals(item.ItemClass) && !"loot_class_ext".Equals(item.ItemClass) ) {
 				continue;
 			}
 
@@ -234,7 +234,7 @@ public class LootData : IGameData {
 		foreach ( var item in accountInventory ) {
 
 			/// Make sure the loot items id matches
-			if ( !item.ItemClass.Equals("loot_class") && !item.ItemClass.Equals("loot_class_ext") ) {
+			if ( !"loot_class".Equals(item.ItemClass) && !"loot_class_ext".Equals(item.ItemClass) ) {
 				continue;
 			}
 

@@ -355,7 +355,7 @@ public class PowerLootController : MonoBehaviour {
       }
         foreach (CatalogItem d in CatalogData.Instance.CurrentCatalog)
         {
-            if (!d.ItemClass.Equals(kClassName))
+            if (!kClassName.Equals(d.ItemClass))
                 continue;
           uint level = 0;
           StoneCatalogItem item = new StoneCatalogItem();

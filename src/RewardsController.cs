@@ -61,7 +61,7 @@ public class RewardsController : MonoBehaviour
 
         // Currency and offer packs are shown as a gems count. The bundle must contain the gems
         // currency, or the dictionary lookup throws.
-        if (catalogItem.ItemClass.Equals("currency_pack") || catalogItem.ItemClass.Equals("offer_pack"))
+        if ("currency_pack".Equals(catalogItem.ItemClass) || "offer_pack".Equals(catalogItem.ItemClass))
         {
             var info = new GemsReward();
             // A null GemData makes RewardsMenu show the plain count card, not a shop item card.
@@ -70,7 +70,7 @@ public class RewardsController : MonoBehaviour
             AddGemsReward(info);
         }
 
-        if (catalogItem.ItemClass.Equals("token_pack"))
+        if ("token_pack".Equals(catalogItem.ItemClass))
         {
             var info = new KeysReward();
             info.KeyData = null;

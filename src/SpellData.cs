@@ -120,7 +120,7 @@ public class SpellData : IGameData {
 		currentSpellData.Clear();
 		foreach (PlayFab.ClientModels.CatalogItem entry in CatalogData.Instance.CurrentCatalog)
 		{
-			if(entry.ItemClass.Equals("spell_class"))
+			if("spell_class".Equals(entry.ItemClass))
 			{
 				SpellDataModel spellData = new SpellDataModel(entry);
 				currentSpellData.Add(spellData);
@@ -144,7 +144,7 @@ public class SpellData : IGameData {
 	{
 		foreach (ItemInstance item in accountInventory) 
 		{
-			if(item.ItemClass.Equals("spell_class"))
+			if("spell_class".Equals(item.ItemClass))
 			{
 				if(!(SpellsUnlocked.Contains(item.ItemId)))
 				{

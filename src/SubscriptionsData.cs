@@ -80,7 +80,7 @@ public class SubscriptionsData : IGameData {
 		subscriptionsShopData.Clear();
 		foreach (PlayFab.ClientModels.CatalogItem entry in CatalogData.Instance.CurrentCatalog)
 		{
-			if(entry.ItemClass.Equals("boostsub_class"))
+			if("boostsub_class".Equals(entry.ItemClass))
 			{
 				SubscriptionsShopItemData gemData = new SubscriptionsShopItemData(entry);
 				subscriptionsShopData.Add(gemData);
