@@ -11,7 +11,7 @@ public class HeroStoryScript : MonoBehaviour {
     /// <summary>
     /// Returns the highest chapter number, or 0 when Story is empty.
     /// </summary>
-    public int StoryChapterCount()
+    public int LastStoryChapter()
     {
         int max = 0;
 

@@ -225,7 +225,7 @@ public class StoryController : MonoBehaviour
         NextPlayStoryChapter++;
         // Platinum games never play story chapters; the callback runs at once and nothing is
         // shown.
-        if(NextPlayStoryChapter > HeroScript.StoryChapterCount() ||  HeroData.Instance.PlatinumGame)
+        if(NextPlayStoryChapter > HeroScript.LastStoryChapter() ||  HeroData.Instance.PlatinumGame)
         {
             endAction();
             return;
@@ -265,7 +265,7 @@ public class StoryController : MonoBehaviour
         // the starting kingdom.
         GameDefines.GameWorlds currentKingdom = HeroScript.GetChapterKingdom(NextPlayStoryChapter);
         int nextChapter = NextPlayStoryChapter + 1;
-        if (nextChapter >= HeroScript.StoryChapterCount())
+        if (nextChapter >= HeroScript.LastStoryChapter())
             return HeroGameResourceManager.Instance.StartingKingdom;
 
         GameDefines.GameWorlds nextKingdom = HeroScript.GetChapterKingdom(nextChapter);
@@ -274,7 +274,7 @@ public class StoryController : MonoBehaviour
             nextChapter++;
 
             // No later chapter changes kingdom, so the current one is returned after logging.
-            if (nextChapter == HeroScript.StoryChapterCount())
+            if (nextChapter == HeroScript.LastStoryChapter())
             {
                 Debug.LogError("There was an error getting the nect kingdom");
                 nextKingdom = currentKingdom;

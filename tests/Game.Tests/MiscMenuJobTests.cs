@@ -179,7 +179,7 @@ public class MiscMenuJobTests
       Paragraph(s, 2, HeroParagraph.ParagraphType.SnowAndIce, true),
     });
 
-    Assert.Equal(2, story.StoryChapterCount());
+    Assert.Equal(2, story.LastStoryChapter());
     Assert.Equal(GameDefines.GameWorlds.Desert, story.GetChapterKingdom(1));
     Assert.Equal(GameDefines.GameWorlds.SnowAndIce, story.GetChapterKingdom(2));
     story.SetGraphicChapter(2);
