@@ -112,12 +112,10 @@ public class FriendsDataManager : IGameData
         bool acceptResult = false;
         // Counts the callbacks still expected before the combined result is reported.
         int count = 2;
-        Action<bool> addFriendAction = delegate (bool result)
+        // Whichever of the add-friend and cloud script callbacks brings count to 0 refreshes the
+        // friends list and reports the combined result.
+        Action callbackDone = delegate ()
         {
-            FriendRequestObject request = GetFriendRequestObject(RequestsAccepted, friendName);
-            RequestsAccepted.Remove(request);
-
-            addFriendResult = result;
             count--;
             if (count == 0)
             {
@@ -129,25 +127,22 @@ public class FriendsDataManager : IGameData
                 }
             }
         };
+        Action<bool> addFriendAction = delegate (bool result)
+        {
+            FriendRequestObject request = GetFriendRequestObject(RequestsAccepted, friendName);
+            RequestsAccepted.Remove(request);
 
-        // Whichever of the add-friend and cloud script callbacks brings count to 0 refreshes the
-        // friends list and reports the combined result.
+            addFriendResult = result;
+            callbackDone();
+        };
+
         FriendsListData.Instance.ClientAddFriend(friendName, addFriendAction);
 
         FriendsServerQueryObject queryData = new FriendsServerQueryObject(AccountData.Instance.UserInfo.UniqueUserName, friendName);
         AccountManager.CloudScriptResponseDelegate resultDelegate = delegate (Dictionary<string, string> data, bool result)
         {
             acceptResult = result;
-            count--;
-            if (count == 0)
-            {
-                AccountManager.Instance.GetFriendsList();
-
-                if (resultAction != null)
-                {
-                    resultAction(addFriendResult && acceptResult);
-                }
-            }
+            callbackDone();
         };
 
         AccountManager.Instance.RunCloudScript("AcknowledgeAcceptFriendRequest", queryData, resultDelegate);
