@@ -10,7 +10,6 @@ public class StrengthParticleController : MonoBehaviour
 	public GameObject EffectPrefab;
 	public static StrengthParticleController Instance { get; private set; }
 	private List<MoveToTargetVelocity> ActiveEffects = new List<MoveToTargetVelocity>();
-	private int AddToBarValue;
 
 	private void Awake()
 	{
@@ -29,15 +28,12 @@ public class StrengthParticleController : MonoBehaviour
 
 	public void DoStrengthEffect(Vector3 localPos, int addValue)
 	{
-		// The value is stored here and captured by MoveCoroutine before its first yield, so each
-		// effect adds its own value.
-		AddToBarValue = addValue;
-		StartCoroutine(MoveCoroutine(localPos));
+		// Each effect carries its own value to the bar.
+		StartCoroutine(MoveCoroutine(localPos, addValue));
 	}
 
-	IEnumerator MoveCoroutine(Vector3 localPos)
+	IEnumerator MoveCoroutine(Vector3 localPos, int addValue)
 	{
-		int value = AddToBarValue;
 		// The particle appears 0.3 seconds after the request, not at once.
 		yield return new WaitForSeconds(0.3f);
 		GameObject effect = Instantiate(EffectPrefab);
@@ -45,13 +41,13 @@ public class StrengthParticleController : MonoBehaviour
 		effect.transform.localPosition = localPos;
 		MoveToTargetVelocity mover = effect.GetComponent<MoveToTargetVelocity>();
 		Vector3 targetPos = UIController.Instance.StrengthObject.transform.position;
-		mover.StartEffect(targetPos, () => { AddToBarValue = value; OneEndAction(); });
+		mover.StartEffect(targetPos, () => OneEndAction(addValue));
 		ActiveEffects.Add(mover);
 	}
 
-	private void OneEndAction()
+	private void OneEndAction(int addValue)
 	{
-		GameEventsManager.Instance.StrengthSlayDisplayUpdate(AddToBarValue);
+		GameEventsManager.Instance.StrengthSlayDisplayUpdate(addValue);
 		StrengthBarController.Instance.DoBarEffect();
 
 		MoveToTargetVelocity endMover = null;
