@@ -119,10 +119,9 @@ public class GamePlayerNotifications : MonoBehaviour
 	/// </summary>
 	public void ActivateGameNotification( System.Action completeAction )
 	{
-		GameNotificationController.Instance.ShowNotification( PendingNotifications[ 0 ], FinishedGameNotification );
-		// Stored after ShowNotification; with notifications off the finish callback runs first, so
-		// a previous completeAction is called instead.
+		// Stored first, as with notifications off the finish callback runs inside ShowNotification.
 		EndNotificationAction = completeAction;
+		GameNotificationController.Instance.ShowNotification( PendingNotifications[ 0 ], FinishedGameNotification );
 	}
 
 	void FinishedGameNotification()

@@ -82,8 +82,7 @@ public class SwipeSoundManager : MonoBehaviour
 			SwipeSoundData data = DataList[0];
 			if (DataList.Count > 1)
 			{
-				// Several clips can share one priority only through the clip overload; one of them
-				// is picked at random.
+				// One of the listed sounds is picked at random.
 				int index = UnityEngine.Random.Range(0, DataList.Count);
 				data = DataList[index];
 			}
@@ -116,8 +115,7 @@ public class SwipeSoundManager : MonoBehaviour
 		if (priority <= CurrentPriority)
 			return;
 		SwipeSoundData data = new SwipeSoundData(sound);
-		// The list is not cleared here, so earlier clips of lower priority stay as candidates for
-		// the random pick.
+		DataList.Clear();
 		DataList.Add(data);
 		CurrentPriority = priority;
 	}

@@ -17,10 +17,12 @@ public class PuzzleJobTests
   }
 
   // A new player, logged in, in a fresh BuilderGame scene run to its first wait for a swipe. Returns
-  // the exceptions the game logs from then on.
-  internal static List<string> StartGame(int seed = 5)
+  // the exceptions the game logs from then on. The player's own setup runs before the scene is built.
+  internal static List<string> StartGame(int seed = 5, Action player = null)
   {
     TestEngine.StartLoggedIn();
+    if (player != null)
+      player();
     List<string> exceptions = Exceptions();
     UnityEngine.Random.InitState(seed);
     BuilderGameScene.Build();
@@ -117,6 +119,23 @@ public class PuzzleJobTests
     Assert.Equal(1, stats.ScrollsCollected.Value);
     Assert.True(BoardSpellController.Instance.SpellActive);
     Assert.Equal("Zapulate", BoardSpellController.Instance.ActiveSpell);
+    Assert.Empty(exceptions);
+  }
+
+  [Fact]
+  public void AReturningPlayersFirstSwipeShowsEachNoteItQueuedAndPlaysTheAttackOverTheMerge()
+  {
+    List<string> exceptions = StartGame(seed: 1, player: () => UserNotificationData.Instance.SetEntry("GameIntro", true));
+    ClearBoard();
+    PuzzleGameBoard board = PuzzleGameBoard.Instance;
+    board.AddPieceTypeWithLevelAt(PieceType.Tree, 1, 1, 0);
+    board.AddPieceTypeWithLevelAt(PieceType.Tree, 1, 3, 0);
+    board.AddMonster(MonsterType.Monster, 1, 2);
+    // The tree merge and the hero's attack each add a swipe sound; only the higher, the attack, plays.
+    AudioClip attack = At(2, 2).GetComponent<HeroPieceScript>().HeroAsset.AttackSounds[0];
+    Swipe(KeyCode.A);
+    Assert.Equal(0, GamePlayerNotifications.Instance.NotificationsWaiting);
+    Assert.Contains(SoundManager.Instance.gameObject.GetComponents<AudioSource>(), source => source.clip == attack);
     Assert.Empty(exceptions);
   }
 
