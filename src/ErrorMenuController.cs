@@ -95,15 +95,12 @@ public class ErrorMenuController : MonoBehaviour
         CurrentMenu.RaiseEndGameChoiceError(buttonAction, button2Action);
     }
 
-    /// <summary>
-    /// The prompt's heading argument is not passed on; the prefab's own heading is kept.
-    /// </summary>
     public void RaisePrompt(string headingText, string bodyText, string buttonText, System.Action buttonAction)
     {
         GameObject menu = Instantiate(PromptPrefab);
         AttachMenu(menu);
         CurrentMenu = menu.GetComponent<ErrorMenu>();
-        CurrentMenu.RaiseError(bodyText, buttonText, buttonAction);
+        CurrentMenu.RaisePrompt(headingText, bodyText, buttonText, buttonAction);
     }
 
     public void RaiseSupportError(string bodyText, System.Action backAction)

@@ -249,7 +249,9 @@ public class AccountJobTests
     Assert.Equal(PlayFabErrorCode.InsufficientFunds, PlayFabAccountManager.LastPlayFabError.Error);
     Assert.Equal(AccountManager.ePurchaseResult.Fail, AccountManager.PurchaseResult);
     Assert.True(HeroData.Instance.HeroDataWithName("Blayde").locked);
-    Assert.Contains("NOT_ENOUGH_GEMS", ErrorController.ErrorMenu().GetComponentInChildren<ErrorMenu>().BodyText.text);
+    ErrorMenu prompt = ErrorController.ErrorMenu().GetComponentInChildren<ErrorMenu>();
+    Assert.Contains("NOT_ENOUGH_GEMS", prompt.BodyText.text);
+    Assert.Equal("[ERROR]", prompt.HeadingCurvedText.thisName);
     Assert.False(RewardsController.Instance.HasRewards);
     Assert.Empty(AccountScene.Exceptions);
   }
