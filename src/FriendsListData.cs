@@ -140,8 +140,9 @@ public class FriendsListData : MonoBehaviour
     {
         Action<bool> checkResult = (result) =>
         {
+            // A newer server batch may have cleared this entry; it is then not added.
             FriendData friend = InternalFriendList.Find(e => e.AccountId == accountId);
-            if (true == result)
+            if (true == result && friend != null)
             {
                 int index2 = FriendList.FindIndex(e => e.AccountId == accountId);
                 if (-1 == index2)

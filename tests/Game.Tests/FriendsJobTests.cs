@@ -37,11 +37,11 @@ public class FriendsJobTests
   [Fact]
   public void FriendsMenuListsFriendsAndAddSendsARequestToAKnownName()
   {
-    string bob = null;
+    string bob = null, cy = null;
     LogInAsAnn(id =>
     {
       bob = Player("bob", "Blayde");
-      Player("cy", "Quiva");
+      cy = Player("cy", "Quiva");
       PlayFabServer.FindPlayer(id).Friends.Add(bob);
     });
     List<Dictionary<string, string>> requests = AccountScene.Record("CreateFriendRequest");
@@ -74,6 +74,16 @@ public class FriendsJobTests
     Assert.Equal("cy", request["hisUniqueCode"]);
     Assert.True(ErrorController.Instance.HasAnError);
     Assert.False(MenuManager.Instance.IsShowingPleaseWait);
+
+    // A friend's lookup answered after a newer batch from the server left it out adds nothing.
+    FriendsListData list = FriendsListData.Instance;
+    list.ServerNewFriendData();
+    list.ServerAddFriend(cy, "cy", "Cy");
+    list.ServerCompletedNewFriendData();
+    list.ServerNewFriendData();
+    list.ServerCompletedNewFriendData();
+    EngineLoop.RunFrames(5);
+    Assert.False(list.IsAFriend("cy"));
     Assert.Empty(AccountScene.Exceptions);
   }
 
