@@ -543,8 +543,8 @@ public class PuzzleGameBoard : MonoBehaviour {
     }
 
     /// <summary>
-    /// Picks random starter cells on the edge until one is empty. This never ends if every edge
-    /// cell is full while other cells are free, since only the whole-board free count is checked.
+    /// Picks random starter cells on the edge until one is empty. Nothing is added while every
+    /// edge cell is full.
     /// </summary>
     public void AddRandomPieceShiftEdge( GameDefines.Direction direction, GameObject newSpawnObj = null ) {
 
@@ -556,6 +556,9 @@ public class PuzzleGameBoard : MonoBehaviour {
         }
 
         List<GridCoord> dirList = GridHelpers.Instance.GetDirectionStarters( direction );
+        if( dirList.TrueForAll( coord => BoardGrid[coord.X, coord.Y].Piece != null ) ) {
+            return; // no empty edge cell
+        }
 
         GridCell cell = null;
         while( cell == null ) {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading.Tasks;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -189,6 +190,11 @@ public class BoardRuleTests
     board.CheckForMovesAvailable();
     Assert.Equal(new[] { PuzzleGameBoard.eMoves.FreeCells }, board.MovesAvailable);
     Assert.Equal(24, board.LastFreeCount);
+    // Edge spawning adds nothing while the edge a left swipe starts from is full.
+    for (int y = 0; y < 5; y++)
+      Put((4 + y) % 2 == 0 ? Tree : Rock, 1, 4, y);
+    Assert.True(Task.Run(() => board.AddRandomPieceShiftEdge(GameDefines.Direction.Left)).Wait(5000));
+    Assert.Equal(19, board.GetBoardFreeCount());
     PuzzleJobTests.FillWithoutMoves();
     board.CheckForMovesAvailable();
     Assert.Empty(board.MovesAvailable);
