@@ -53,9 +53,9 @@ public class HeroCell : TableViewCell
         
         unlockCost.text = heroData.costVirtual.ToString();
 
-        // Only the unlocked group is switched on here; the locked group keeps whatever state it
-        // already had.
-        UnlockedContainerObject.SetActive(true);
+        // A locked hero shows the locked group with its unlock button, any other the unlocked group.
+        UnlockedContainerObject.SetActive(!heroData.locked);
+        LockedContainerObject.SetActive(heroData.locked);
     }
 
     public void RemovingFromView()
