@@ -53,11 +53,9 @@ public class EndSequenceController : StateController {
    };
    private  BoardPiece endPiece;
 
-   /// <summary>
-   /// The piece argument is not stored, so endPiece stays null when handed to the presentation.
-   /// </summary>
    public void BeginEndSequence(Action endAction, BoardPiece piece = null) {
       EndAction = endAction;
+      endPiece = piece;
       // Marks this controller busy with the game state controller for the length of the sequence.
       GameStateController.Instance.AddToBusy(_objectName);
       NextState(EndGameStates.Initialise.ToString());
